@@ -1,0 +1,9 @@
+namespace ElriBex.PrologTracer
+{
+  enum ExistsType
+  {
+    LEQ,
+    GEQ,
+    UNIQUE
+  }
+}
