@@ -75,64 +75,80 @@ namespace ElriBex.PrologTracer
 			Application.SetCompatibleTextRenderingDefault(false);
 			if (args.Length > 0)
 			{
-				if (args[0].Equals("createnew"))
+				PrologTraceForm form = CreateForm(args);
+				if (form != null)
 				{
-					if ( data.Count <= 0 )
-					{
-						data.Add("[],root()");
-					}
-					parseData (data);
-					Application.Run(new PrologTraceForm (terms, andList, headerList));
-				}
-				else
-				{
-					string line = "";
-					// 引数で受け取ったファイルを読み込み
-					if (System.IO.File.Exists(args[0]))
-					{
-						FileStream stream = new FileStream(args[0], FileMode.Open, FileAccess.Read);
-						byte[] bytes = new byte[stream.Length];
-						stream.Read(bytes, 0, bytes.Length);
-						stream.Close();
-						System.Text.Encoding code = GetCode(bytes);
-						using (StreamReader reader = new StreamReader(args[0], code))
-						{
-							while ((line = reader.ReadLine()) != null)
-							{
-								if (line.Length == 0 || line.StartsWith(":-"))
-								{
-									headerList.Add(line);
-								}
-								else
-								{
-									if (line.StartsWith("node(") && line.EndsWith(")."))
-									{
-										line = line.Substring("node(".Length, line.Length - "node(".Length - ").".Length);
-									}
-									data.Add(line);
-								}
-							}
-							reader.Close();
-						}
-						if ( data.Count <= 0 )
-						{
-							data.Add("[],root()");
-						}
-						parseData (data);
-						Application.Run(new PrologTraceForm (terms, andList, headerList));
-					}
-					else
-					{
-						// ファイルの読み込みに失敗
-						MessageBox.Show("ファイル名またはパスが正しくありません。", "Prolog Tracer", MessageBoxButtons.OK, MessageBoxIcon.Warning );
-
-					}
+					Application.Run(form);
 				}
 			}
 			else
 			{
 				Application.Run(new Form1());
 			}
+		}
+
+		/**
+		 * 引数（トレースファイルのパスまたは createnew）を読み込み、ツリーを表示するフォームを作成する
+		 * ファイルが無い場合は警告を表示して null を返す
+		 */
+		public static PrologTraceForm CreateForm(string[] args)
+		{
+			data = new List<string>();
+			headerList = new List<string>();
+			if (args[0].Equals("createnew"))
+			{
+				if ( data.Count <= 0 )
+				{
+					data.Add("[],root()");
+				}
+				parseData (data);
+				return new PrologTraceForm (terms, andList, headerList);
+			}
+			else
+			{
+				string line = "";
+				// 引数で受け取ったファイルを読み込み
+				if (System.IO.File.Exists(args[0]))
+				{
+					FileStream stream = new FileStream(args[0], FileMode.Open, FileAccess.Read);
+					byte[] bytes = new byte[stream.Length];
+					stream.Read(bytes, 0, bytes.Length);
+					stream.Close();
+					System.Text.Encoding code = GetCode(bytes);
+					using (StreamReader reader = new StreamReader(args[0], code))
+					{
+						while ((line = reader.ReadLine()) != null)
+						{
+							if (line.Length == 0 || line.StartsWith(":-"))
+							{
+								headerList.Add(line);
+							}
+							else
+							{
+								if (line.StartsWith("node(") && line.EndsWith(")."))
+								{
+									line = line.Substring("node(".Length, line.Length - "node(".Length - ").".Length);
+								}
+								data.Add(line);
+							}
+						}
+						reader.Close();
+					}
+					if ( data.Count <= 0 )
+					{
+						data.Add("[],root()");
+					}
+					parseData (data);
+					return new PrologTraceForm (terms, andList, headerList);
+				}
+				else
+				{
+					// ファイルの読み込みに失敗
+					MessageBox.Show("ファイル名またはパスが正しくありません。", "Prolog Tracer", MessageBoxButtons.OK, MessageBoxIcon.Warning );
+
+				}
+			}
+			return null;
 		}
 
 		/**

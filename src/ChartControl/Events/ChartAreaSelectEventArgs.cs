@@ -1,0 +1,26 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.Windows.Forms;
+using ElriBex.ChartControl.Connectors;
+using ElriBex.ChartControl.Nodes;
+
+namespace ElriBex.ChartControl.Events
+{
+    /// <summary>
+    /// 領域選択イベント引数
+    /// </summary>
+    public class ChartAreaSelectEventArgs : EventArgs
+    {
+        private Rectangle area;
+
+        public Rectangle Area
+        {
+            get { return area; }
+        }
+        public ChartAreaSelectEventArgs(Rectangle area)
+        {
+            this.area = area;
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.Windows.Forms;
+using ElriBex.ChartControl.Connectors;
+using ElriBex.ChartControl.Nodes;
+
+namespace ElriBex.ChartControl.Events
+{
+    /// <summary>
+    /// 接続線クリックイベント引数
+    /// </summary>
+    public class ConnectorClickEventArgs : EventArgs
+    {
+        private Connector connector;
+
+        public Connector Connector
+        {
+            get { return connector; }
+        }
+
+        private MouseEventArgs mouseEvent;
+
+        public MouseEventArgs MouseEvent
+        {
+            get { return mouseEvent; }
+        }
+        public ConnectorClickEventArgs(Connector connector, MouseEventArgs mouseEvent)
+        {
+            this.connector = connector;
+            this.mouseEvent = mouseEvent;
+        }
+    }
+}

@@ -1,0 +1,42 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.Windows.Forms;
+using ElriBex.ChartControl.Connectors;
+using ElriBex.ChartControl.Nodes;
+
+namespace ElriBex.ChartControl.Events
+{
+    /// <summary>
+    /// ノードのドラッグドロップイベント引数
+    /// </summary>
+    public class NodeDragDropEventArgs : EventArgs
+    {
+        private Node toNode;
+
+        public Node ToNode
+        {
+            get { return toNode; }
+        }
+
+        private Node fromNode;
+
+        public Node FromNode
+        {
+            get { return fromNode; }
+        }
+
+        private MouseEventArgs mouseEvent;
+
+        public MouseEventArgs MouseEvent
+        {
+            get { return mouseEvent; }
+        }
+        public NodeDragDropEventArgs(Node toNode, Node fromNode, MouseEventArgs mouseEvent)
+        {
+            this.toNode = toNode;
+            this.fromNode = fromNode;
+            this.mouseEvent = mouseEvent;
+        }
+    }
+}

@@ -1,0 +1,50 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.Windows.Forms;
+using ElriBex.ChartControl.Connectors;
+using ElriBex.ChartControl.Nodes;
+
+namespace ElriBex.ChartControl.Events
+{
+    /// <summary>
+    /// 複数ノードのドラッグドロップイベント引数
+    /// </summary>
+    public class NodeMultiDragDropEventArgs : EventArgs
+    {
+        private Node toNode;
+
+        public Node ToNode
+        {
+            get { return toNode; }
+        }
+
+        private Node fromNode;
+
+        public Node FromNode
+        {
+            get { return fromNode; }
+        }
+
+        private ArrayList dragList;
+
+        public ArrayList DragList
+        {
+            get { return dragList; }
+        }
+
+        private MouseEventArgs mouseEvent;
+
+        public MouseEventArgs MouseEvent
+        {
+            get { return mouseEvent; }
+        }
+        public NodeMultiDragDropEventArgs(Node toNode, Node fromNode, ArrayList dragList, MouseEventArgs mouseEvent)
+        {
+            this.toNode = toNode;
+            this.fromNode = fromNode;
+            this.dragList = dragList;
+            this.mouseEvent = mouseEvent;
+        }
+    }
+}
