@@ -1,0 +1,70 @@
+using System.Linq;
+using System.Windows.Forms;
+using ElriBex.PrologTracer;
+using Xunit;
+
+public class StartTests
+{
+    private static readonly string[] SampleNodes = { "claim", "contract", "minor", "paid", "root", "signed" };
+    // paid は contract の AND ノードとして下に置かれ、minor は否定ノードで AND ルールが無いので線は無い
+    private static readonly string[] SampleLinks = { "claim>root", "contract>claim", "signed>contract" };
+
+    [Fact]
+    public void TraceFileArgumentShowsTheTreeTitledResult()
+    {
+        string title = null;
+        string[] names = null, links = null;
+        Ui.RunMain(new[] { Ui.Sample }, f => f is PrologTraceForm, f =>
+        {
+            title = f.Text;
+            names = Ui.NodeNames((PrologTraceForm)f);
+            links = Ui.Links((PrologTraceForm)f);
+        });
+        Assert.Equal("Result", title);
+        Assert.Equal(SampleNodes, names);
+        Assert.Equal(SampleLinks, links);
+    }
+
+    [Fact]
+    public void CreateNewShowsOneRootBox()
+    {
+        string[] names = null;
+        int connectors = -1;
+        Ui.RunMain(new[] { "createnew" }, f => f is PrologTraceForm, f =>
+        {
+            names = Ui.NodeNames((PrologTraceForm)f);
+            connectors = ((PrologTraceForm)f).chartControl1.ConnectorList.Count;
+        });
+        Assert.Equal(new[] { "root" }, names);
+        Assert.Equal(0, connectors);
+    }
+
+    [Fact]
+    public void MissingTraceFileWarnsAndOpensNothing()
+    {
+        var message = Ui.AnswerMessage(DialogResult.OK);
+        Assert.Null(Program.CreateForm(new[] { "/nonexistent/trace.trc" }));
+        Assert.Equal("ファイル名またはパスが正しくありません。", message());
+    }
+
+    [Fact]
+    public void StartWindowOpensTheSampleAndANewTree()
+    {
+        string[] opened = null, created = null;
+        Ui.RunMain(new string[0], f => f is Form1, f =>
+        {
+            Button[] buttons = f.Controls.OfType<Button>().ToArray();
+            Ui.AnswerFile(Ui.Sample);
+            buttons[0].PerformClick();
+            PrologTraceForm form = Application.OpenForms.OfType<PrologTraceForm>().Single();
+            opened = Ui.NodeNames(form);
+            form.Close();
+            buttons[1].PerformClick();
+            form = Application.OpenForms.OfType<PrologTraceForm>().Single();
+            created = Ui.NodeNames(form);
+            form.Close();
+        });
+        Assert.Equal(SampleNodes, opened);
+        Assert.Equal(new[] { "root" }, created);
+    }
+}
