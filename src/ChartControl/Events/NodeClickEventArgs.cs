@@ -1,8 +1,5 @@
 using System;
-using System.Collections;
-using System.Drawing;
 using System.Windows.Forms;
-using ElriBex.ChartControl.Connectors;
 using ElriBex.ChartControl.Nodes;
 
 namespace ElriBex.ChartControl.Events

@@ -1,14 +1,11 @@
 using System;
-using System.Collections;
-using System.Drawing;
 using System.Windows.Forms;
-using ElriBex.ChartControl.Connectors;
 using ElriBex.ChartControl.Nodes;
 
 namespace ElriBex.ChartControl.Events
 {
     /// <summary>
-    /// ノードのドラッグドロップイベント引数
+    /// ノードのドラッグドロップイベント引数（FromNode はドラッグしたノード、ToNode はドロップ先のノード）
     /// </summary>
     public class NodeDragDropEventArgs : EventArgs
     {
@@ -32,7 +29,7 @@ namespace ElriBex.ChartControl.Events
         {
             get { return mouseEvent; }
         }
-        public NodeDragDropEventArgs(Node toNode, Node fromNode, MouseEventArgs mouseEvent)
+        public NodeDragDropEventArgs(Node fromNode, Node toNode, MouseEventArgs mouseEvent)
         {
             this.toNode = toNode;
             this.fromNode = fromNode;

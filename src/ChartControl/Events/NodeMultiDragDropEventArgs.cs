@@ -1,14 +1,12 @@
 using System;
 using System.Collections;
-using System.Drawing;
 using System.Windows.Forms;
-using ElriBex.ChartControl.Connectors;
 using ElriBex.ChartControl.Nodes;
 
 namespace ElriBex.ChartControl.Events
 {
     /// <summary>
-    /// 複数ノードのドラッグドロップイベント引数
+    /// 複数ノードのドラッグドロップイベント引数（FromNode はドラッグしたノード、ToNode はドロップ先のノード）
     /// </summary>
     public class NodeMultiDragDropEventArgs : EventArgs
     {
@@ -39,7 +37,7 @@ namespace ElriBex.ChartControl.Events
         {
             get { return mouseEvent; }
         }
-        public NodeMultiDragDropEventArgs(Node toNode, Node fromNode, ArrayList dragList, MouseEventArgs mouseEvent)
+        public NodeMultiDragDropEventArgs(Node fromNode, Node toNode, ArrayList dragList, MouseEventArgs mouseEvent)
         {
             this.toNode = toNode;
             this.fromNode = fromNode;
