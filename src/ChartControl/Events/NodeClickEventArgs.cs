@@ -1,4 +1,3 @@
-using System;
 using System.Windows.Forms;
 using ElriBex.ChartControl.Nodes;
 
@@ -7,25 +6,11 @@ namespace ElriBex.ChartControl.Events
     /// <summary>
     /// ノードクリックイベント引数
     /// </summary>
-    public class NodeClickEventArgs : EventArgs
+    public class NodeClickEventArgs : NodeMouseEventArgs
     {
-        private Node node;
-
-        public Node Node
-        {
-            get { return node; }
-        }
-
-        private MouseEventArgs mouseEvent;
-
-        public MouseEventArgs MouseEvent
-        {
-            get { return mouseEvent; }
-        }
         public NodeClickEventArgs(Node node, MouseEventArgs mouseEvent)
+            : base(node, mouseEvent)
         {
-            this.node = node;
-            this.mouseEvent = mouseEvent;
         }
     }
 }

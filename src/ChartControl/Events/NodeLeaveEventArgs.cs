@@ -1,4 +1,3 @@
-using System;
 using System.Windows.Forms;
 using ElriBex.ChartControl.Nodes;
 
@@ -7,25 +6,11 @@ namespace ElriBex.ChartControl.Events
     /// <summary>
     /// ノードからマウスが出た時のイベント引数
     /// </summary>
-    public class NodeLeaveEventArgs : EventArgs
+    public class NodeLeaveEventArgs : NodeMouseEventArgs
     {
-        private Node node;
-
-        public Node Node
-        {
-            get { return node; }
-        }
-
-        private MouseEventArgs mouseEvent;
-
-        public MouseEventArgs MouseEvent
-        {
-            get { return mouseEvent; }
-        }
         public NodeLeaveEventArgs(MouseEventArgs mouseEvent, Node node)
+            : base(node, mouseEvent)
         {
-            this.node = node;
-            this.mouseEvent = mouseEvent;
         }
     }
 }

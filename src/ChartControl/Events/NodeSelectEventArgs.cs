@@ -1,4 +1,3 @@
-using System;
 using System.Windows.Forms;
 using ElriBex.ChartControl.Nodes;
 
@@ -7,25 +6,11 @@ namespace ElriBex.ChartControl.Events
     /// <summary>
     /// ノード選択イベント引数
     /// </summary>
-    public class NodeSelectEventArgs : EventArgs
+    public class NodeSelectEventArgs : NodeMouseEventArgs
     {
-        private Node node;
-
-        public Node Node
-        {
-            get { return node; }
-        }
-
-        private MouseEventArgs mouseEvent;
-
-        public MouseEventArgs MouseEvent
-        {
-            get { return mouseEvent; }
-        }
         public NodeSelectEventArgs(Node node, MouseEventArgs mouseEvent)
+            : base(node, mouseEvent)
         {
-            this.node = node;
-            this.mouseEvent = mouseEvent;
         }
     }
 }
