@@ -71,6 +71,7 @@ namespace ElriBex.PrologTracer
             // 
             // chartControl1
             // 
+            this.chartControl1.ConnectMode = false;
             this.chartControl1.Location = new System.Drawing.Point(0, 24);
             this.chartControl1.Name = "chartControl1";
             this.chartControl1.Size = new System.Drawing.Size(800, 600);
