@@ -1968,6 +1968,7 @@ namespace ElriBex.PrologTracer
         private void toolStripMenuItem2_Click(object sender, EventArgs e)
         {
             chartControl1.DrawScale += 0.1f;
+            resizeScrollBar(false);
             chartControl1.Update();
         }
 
