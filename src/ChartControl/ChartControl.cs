@@ -33,6 +33,8 @@ namespace ElriBex.ChartControl
         protected bool areaSelectFlg;
         protected Node enterNode;
         protected GraphicsManager graphicsManager = new GraphicsManager();
+        // 拡大縮小する前のチャートの大きさ（画面上の大きさはこれに DrawScale を掛けたもの）
+        private Size chartSize;
 
         #region イベント
 
@@ -64,6 +66,7 @@ namespace ElriBex.ChartControl
             BackColor = SystemColors.Window;
             NodeList = new NodeList();
             ConnectorList = new ConnectorCollection();
+            chartSize = base.Size;
         }
 
         public NodeList NodeList
@@ -91,7 +94,34 @@ namespace ElriBex.ChartControl
         public float DrawScale
         {
             get { return drawScale; }
-            set { drawScale = Math.Max(MIN_DRAW_SCALE, value); }
+            set
+            {
+                drawScale = Math.Max(MIN_DRAW_SCALE, value);
+                Size = chartSize;
+            }
+        }
+
+        /// <summary>
+        /// 拡大縮小する前のチャートの大きさ。コントロールは DrawScale 倍の大きさで表示されます。
+        /// </summary>
+        public new Size Size
+        {
+            get { return chartSize; }
+            set
+            {
+                chartSize = value;
+                base.Size = new Size((int)(value.Width * drawScale), (int)(value.Height * drawScale));
+            }
+        }
+
+        public new int Width
+        {
+            get { return chartSize.Width; }
+        }
+
+        public new int Height
+        {
+            get { return chartSize.Height; }
         }
 
         /// <summary>

@@ -826,12 +826,13 @@ namespace ElriBex.UMLClassEditor.ClassNodes
                     tmpsize = this.Size;
                     if (this.Parent.Size.Width > this.Size.Width)
                     {
-                        temp.Width = this.Parent.Width;
+                        tmpsize.Width = this.Parent.Width;
                         this.Size = tmpsize;
                     }
                     else
                     {
-                        temp.Width = this.Size.Width;
+                        tmpsize = this.Parent.Size;
+                        tmpsize.Width = this.Size.Width;
                         this.Parent.Size = tmpsize;
                     }
                 }
