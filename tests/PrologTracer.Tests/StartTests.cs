@@ -14,15 +14,20 @@ public class StartTests
     {
         string title = null;
         string[] names = null, links = null;
+        bool[] rowsInsideBox = null;
         Ui.RunMain(new[] { Ui.Sample }, f => f is PrologTraceForm, f =>
         {
             title = f.Text;
+            // 描いた後も箱の高さは名前と引数の行の高さ（AND の子の高さで親を上書きしない）
+            ((PrologTraceForm)f).chartControl1.Update();
+            rowsInsideBox = Ui.Nodes((PrologTraceForm)f).Select(n => n.Height == n.GetNameAndArgumentsHeight()).ToArray();
             names = Ui.NodeNames((PrologTraceForm)f);
             links = Ui.Links((PrologTraceForm)f);
         });
         Assert.Equal("Result", title);
         Assert.Equal(SampleNodes, names);
         Assert.Equal(SampleLinks, links);
+        Assert.All(rowsInsideBox, Assert.True);
     }
 
     [Fact]
