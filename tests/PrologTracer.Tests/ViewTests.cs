@@ -218,6 +218,12 @@ public class ViewTests
             Ui.Click(form, "toolStripMenuItem3");
             Assert.Equal(0.9f, form.chartControl1.DrawScale, 3);
             Assert.True(bar.Maximum < maximum);
+            // 1.5 倍まで拡大しても右端のノードまでコントロールの中に描かれる
+            for (int i = 0; i < 6; i++)
+            {
+                Ui.Click(form, "toolStripMenuItem2");
+            }
+            Assert.True(((Control)form.chartControl1).Width >= Ui.Nodes(form).Max(n => n.Right) * form.chartControl1.DrawScale);
         }
     }
 
