@@ -1,4 +1,3 @@
-using System;
 using System.Collections;
 using System.Windows.Forms;
 using ElriBex.ChartControl.Nodes;
@@ -6,24 +5,10 @@ using ElriBex.ChartControl.Nodes;
 namespace ElriBex.ChartControl.Events
 {
     /// <summary>
-    /// 複数ノードのドラッグドロップイベント引数（FromNode はドラッグしたノード、ToNode はドロップ先のノード）
+    /// 複数ノードのドラッグドロップイベント引数（DragList はドラッグした選択中のノード）
     /// </summary>
-    public class NodeMultiDragDropEventArgs : EventArgs
+    public class NodeMultiDragDropEventArgs : NodeDragDropEventArgs
     {
-        private Node toNode;
-
-        public Node ToNode
-        {
-            get { return toNode; }
-        }
-
-        private Node fromNode;
-
-        public Node FromNode
-        {
-            get { return fromNode; }
-        }
-
         private ArrayList dragList;
 
         public ArrayList DragList
@@ -31,18 +16,10 @@ namespace ElriBex.ChartControl.Events
             get { return dragList; }
         }
 
-        private MouseEventArgs mouseEvent;
-
-        public MouseEventArgs MouseEvent
-        {
-            get { return mouseEvent; }
-        }
         public NodeMultiDragDropEventArgs(Node fromNode, Node toNode, ArrayList dragList, MouseEventArgs mouseEvent)
+            : base(fromNode, toNode, mouseEvent)
         {
-            this.toNode = toNode;
-            this.fromNode = fromNode;
             this.dragList = dragList;
-            this.mouseEvent = mouseEvent;
         }
     }
 }
