@@ -1,19 +1,21 @@
 using System.Linq;
 using System.Windows.Forms;
 using ElriBex.PrologTracer;
+using ElriBex.UMLClassEditor.ClassConnectors;
+using ElriBex.UMLClassEditor.ClassNodes;
 using Xunit;
 
 public class StartTests
 {
     private static readonly string[] SampleNodes = { "claim", "contract", "minor", "paid", "root", "signed" };
-    // paid は contract の AND ノードとして下に置かれ、minor は否定ノードで AND ルールが無いので線は無い
+    // paid は contract の AND ノードとして下に置かれ、minor は否定ノードで contract の線に破線で結ばれる
     private static readonly string[] SampleLinks = { "claim>root", "contract>claim", "signed>contract" };
 
     [Fact]
     public void TraceFileArgumentShowsTheTreeTitledResult()
     {
         string title = null;
-        string[] names = null, links = null;
+        string[] names = null, links = null, negatives = null;
         bool[] rowsInsideBox = null;
         Ui.RunMain(new[] { Ui.Sample }, f => f is PrologTraceForm, f =>
         {
@@ -23,10 +25,13 @@ public class StartTests
             rowsInsideBox = Ui.Nodes((PrologTraceForm)f).Select(n => n.Height == n.GetNameAndArgumentsHeight()).ToArray();
             names = Ui.NodeNames((PrologTraceForm)f);
             links = Ui.Links((PrologTraceForm)f);
+            negatives = ((PrologTraceForm)f).chartControl1.ConnectorList.OfType<ConnectorToConnector>()
+                .Select(c => c.ConnectNode.Name + " on " + ((ClassNode)c.Connector.From).Name + ">" + ((ClassNode)c.Connector.To).Name).Distinct().ToArray();
         });
         Assert.Equal("Result", title);
         Assert.Equal(SampleNodes, names);
         Assert.Equal(SampleLinks, links);
+        Assert.Equal(new[] { "minor on claim>contract" }, negatives);
         Assert.All(rowsInsideBox, Assert.True);
     }
 
