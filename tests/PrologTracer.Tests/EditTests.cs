@@ -113,27 +113,6 @@ public class EditTests
         return string.Join(",", Term(form, name).Token);
     }
 
-    /// <summary>
-    /// ノードがツリーにどう結ばれて描かれているか（子の線、AND の下、否定・反論の線）を返します。
-    /// </summary>
-    private static string Joined(PrologTraceForm form, ClassNode node)
-    {
-        foreach (object c in form.chartControl1.ConnectorList)
-        {
-            ConnectorToConnector negative = c as ConnectorToConnector;
-            if (negative != null && negative.ConnectNode == node)
-            {
-                return (negative.Protest ? "protest on " : "negative on ") + ((ClassNode)negative.Connector.From).Name + ">" + ((ClassNode)negative.Connector.To).Name;
-            }
-            ClassConnector line = c as ClassConnector;
-            if (line != null && line.From == node)
-            {
-                return "child of " + ((ClassNode)line.To).Name;
-            }
-        }
-        return node.Parent == null ? "" : "and of " + ((ClassNode)node.Parent).Name;
-    }
-
     private static string[] Red(PrologTraceForm form)
     {
         return Ui.Nodes(form).Where(n => n.Selectable).Select(n => n.Name).OrderBy(n => n).ToArray();
@@ -173,7 +152,7 @@ public class EditTests
         {
             Menu(form, "contract", item);
             Assert.Equal(token, Token(form, "NewNode1"));
-            Assert.Equal(joined, Joined(form, Ui.Node(form, "NewNode1")));
+            Assert.Equal(joined, Ui.Joined(form, Ui.Node(form, "NewNode1")));
         }
         finally
         {
@@ -232,7 +211,7 @@ public class EditTests
             Assert.Empty(Red(form));
             Assert.Equal(token, Token(form, "contract"));
             Assert.Equal(Term(form, "root").RootNodeGUID, Term(form, "signed").RootNodeGUID);
-            Assert.Equal(joined, Joined(form, Ui.Node(form, "contract")));
+            Assert.Equal(joined, Ui.Joined(form, Ui.Node(form, "contract")));
         }
         finally
         {

@@ -1,8 +1,6 @@
 using System.Linq;
 using System.Windows.Forms;
 using ElriBex.PrologTracer;
-using ElriBex.UMLClassEditor.ClassConnectors;
-using ElriBex.UMLClassEditor.ClassNodes;
 using Xunit;
 
 public class StartTests
@@ -15,7 +13,8 @@ public class StartTests
     public void TraceFileArgumentShowsTheTreeTitledResult()
     {
         string title = null;
-        string[] names = null, links = null, negatives = null;
+        string[] names = null, links = null;
+        string minor = null;
         bool[] rowsInsideBox = null;
         Ui.RunMain(new[] { Ui.Sample }, f => f is PrologTraceForm, f =>
         {
@@ -25,13 +24,12 @@ public class StartTests
             rowsInsideBox = Ui.Nodes((PrologTraceForm)f).Select(n => n.Height == n.GetNameAndArgumentsHeight()).ToArray();
             names = Ui.NodeNames((PrologTraceForm)f);
             links = Ui.Links((PrologTraceForm)f);
-            negatives = ((PrologTraceForm)f).chartControl1.ConnectorList.OfType<ConnectorToConnector>()
-                .Select(c => c.ConnectNode.Name + " on " + ((ClassNode)c.Connector.From).Name + ">" + ((ClassNode)c.Connector.To).Name).Distinct().ToArray();
+            minor = Ui.Joined((PrologTraceForm)f, Ui.Node((PrologTraceForm)f, "minor"));
         });
         Assert.Equal("Result", title);
         Assert.Equal(SampleNodes, names);
         Assert.Equal(SampleLinks, links);
-        Assert.Equal(new[] { "minor on claim>contract" }, negatives);
+        Assert.Equal("negative on claim>contract", minor);
         Assert.All(rowsInsideBox, Assert.True);
     }
 

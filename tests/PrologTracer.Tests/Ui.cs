@@ -106,6 +106,27 @@ public static class Ui
     }
 
     /// <summary>
+    /// ノードがツリーにどう結ばれて描かれているか（子の線、AND の下、否定・反論の線）を返します。
+    /// </summary>
+    public static string Joined(PrologTraceForm form, ClassNode node)
+    {
+        foreach (object c in form.chartControl1.ConnectorList)
+        {
+            ConnectorToConnector negative = c as ConnectorToConnector;
+            if (negative != null && negative.ConnectNode == node)
+            {
+                return (negative.Protest ? "protest on " : "negative on ") + ((ClassNode)negative.Connector.From).Name + ">" + ((ClassNode)negative.Connector.To).Name;
+            }
+            ClassConnector line = c as ClassConnector;
+            if (line != null && line.From == node)
+            {
+                return "child of " + ((ClassNode)line.To).Name;
+            }
+        }
+        return node.Parent == null ? "" : "and of " + ((ClassNode)node.Parent).Name;
+    }
+
+    /// <summary>
     /// Program.Main を引数で実行し、表示されたフォームを inspect に渡してから閉じます。
     /// </summary>
     public static void RunMain(string[] args, Func<Form, bool> match, Action<Form> inspect)
