@@ -115,7 +115,7 @@ namespace ElriBex.PrologTracer
 					stream.Read(bytes, 0, bytes.Length);
 					stream.Close();
 					System.Text.Encoding code = GetCode(bytes);
-					using (StreamReader reader = new StreamReader(args[0], code))
+					using (StreamReader reader = new StreamReader(args[0], code ?? System.Text.Encoding.UTF8))
 					{
 						while ((line = reader.ReadLine()) != null)
 						{
@@ -333,7 +333,7 @@ namespace ElriBex.PrologTracer
 				var idx = p.IndexOf("(");
 				if (s != p && idx > 0)
 				{
-					var idx2 = s.IndexOf(")");
+					var idx2 = p.IndexOf(")");
 					if (idx2 > 0) {
 						if (idx < idx2) {
 							t.Args.Add (CreateTerm (p, tree));

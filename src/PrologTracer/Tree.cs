@@ -87,7 +87,7 @@ namespace ElriBex.PrologTracer
             arg = "";
             data = "";
             parent = null;
-            child = null;
+            child = new List<Tree>();
             flag = false;
             protestFlg = false;
             protestIndex = new List<int>();
@@ -108,7 +108,7 @@ namespace ElriBex.PrologTracer
             clone.rootNodeGUID = rootNodeGUID;
             if (this.parent != null)
             {
-                clone.parent = (Tree)parent.Clone();
+                clone.parent = parent;
             }
             if (this.child != null)
             {

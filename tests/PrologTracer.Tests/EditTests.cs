@@ -16,10 +16,11 @@ public class EditTests
     // ノードの名前の行と最初の引数の行（ノードの左上からの位置）
     private const int NameRow = 5;
     private const int FirstArgumentRow = 20;
+    private const int SecondArgumentRow = 35;
 
-    private static PrologTraceForm Open()
+    private static PrologTraceForm Open(string path = null)
     {
-        PrologTraceForm form = Program.CreateForm(new[] { Ui.Sample });
+        PrologTraceForm form = Program.CreateForm(new[] { path ?? Ui.Sample });
         form.Show();
         Application.DoEvents();
         return form;
@@ -137,6 +138,31 @@ public class EditTests
         finally
         {
             Shut(form);
+        }
+    }
+
+    [Theory]
+    // 入れ子の項が違う同名の項、後の引数の変数を定数にした時の別の枝の同じ項は変わらない
+    [InlineData("editAllToolStripMenuItem", NameRow, "p(X,f(a))", "p(X,g(a))", "p(X,h(a))", "p(X,h(a))")]
+    [InlineData("editAllToolStripMenuItem", NameRow, "p(X,Y)", "p(X,Y)", "p(X,bob)", "p(X,bob)")]
+    [InlineData("editToolStripMenuItem", SecondArgumentRow, "p(f(a),X)", "p(f(a),X)", "bob", "p(f(a),bob)")]
+    [InlineData("editToolStripMenuItem", SecondArgumentRow, "p(f(a),g(X))", "p(f(a),g(X))", "g(bob)", "p(f(a),g(bob))")]
+    public void EditLeavesTheTermOnAnotherBranchThatItDoesNotReplace(string item, int row, string first, string second, string text, string edited)
+    {
+        string path = Ui.WriteTrace("[],root()\n[o,0,a,0]," + first + "\n[o,1,a,0]," + second + "\n", System.Text.Encoding.UTF8);
+        PrologTraceForm form = Open(path);
+        try
+        {
+            AnswerEdit(text, DialogResult.OK);
+            ClassNode node = Ui.Nodes(form).First(n => Text(n) == first);
+            Press(form, node.Location.X + 5, node.Location.Y + row, MouseButtons.Right);
+            Ui.Click(form, item);
+            Assert.Equal(new[] { edited, second }.OrderBy(t => t), Texts(form).Where(t => t.StartsWith("p(")));
+        }
+        finally
+        {
+            Shut(form);
+            File.Delete(path);
         }
     }
 

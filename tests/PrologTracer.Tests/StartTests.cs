@@ -1,4 +1,6 @@
+using System.IO;
 using System.Linq;
+using System.Text;
 using System.Windows.Forms;
 using ElriBex.PrologTracer;
 using Xunit;
@@ -53,6 +55,30 @@ public class StartTests
         var message = Ui.AnswerMessage(DialogResult.OK);
         Assert.Null(Program.CreateForm(new[] { "/nonexistent/trace.trc" }));
         Assert.Equal("ファイル名またはパスが正しくありません。", message());
+    }
+
+    [Fact]
+    public void TraceFileWhoseEncodingIsNotDetectedStillOpens()
+    {
+        // Latin-1 の é は判定のどの文字コードにも当たらない
+        string path = Ui.WriteTrace("[],root()\n[o,0,a,0],claim(jos\u00e9)\n", Encoding.GetEncoding("iso-8859-1"));
+        using (PrologTraceForm form = Program.CreateForm(new[] { path }))
+        {
+            Assert.Equal(new[] { "claim", "root" }, Ui.NodeNames(form));
+        }
+        File.Delete(path);
+    }
+
+    [Fact]
+    public void ACompoundArgumentAfterANestedOneIsAStructure()
+    {
+        string path = Ui.WriteTrace("[],root()\n[o,0,a,0],claim(f(g(a),longname(b)))\n", Encoding.UTF8);
+        using (PrologTraceForm form = Program.CreateForm(new[] { path }))
+        {
+            Term f = (Term)Ui.Node(form, "claim").ArgumentList[0];
+            Assert.Equal("longname", Assert.IsType<Term>(f.Args[1]).Name);
+        }
+        File.Delete(path);
     }
 
     [Fact]

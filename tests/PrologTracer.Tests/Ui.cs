@@ -68,6 +68,16 @@ public static class Ui
         Answer(f => f is T, f => answer((T)f));
     }
 
+    /// <summary>
+    /// トレースの文字列を新しい一時ファイルに書き、そのパスを返します。
+    /// </summary>
+    public static string WriteTrace(string text, System.Text.Encoding encoding)
+    {
+        string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+        File.WriteAllText(path, text, encoding);
+        return path;
+    }
+
     public static T Field<T>(object owner, string name)
     {
         return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);

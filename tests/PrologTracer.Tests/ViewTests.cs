@@ -1,9 +1,12 @@
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Threading;
 using System.Windows.Forms;
+using ElriBex.ChartControl.Connectors;
 using ElriBex.PrologTracer;
+using ElriBex.UMLClassEditor.ClassConnectors;
 using ElriBex.UMLClassEditor.ClassNodes;
 using Xunit;
 
@@ -155,6 +158,25 @@ public class ViewTests
             Click(form, date, MouseButtons.Left);
             Assert.Contains("...", Ui.Node(form, "signed").getAttributeTermList());
         }
+    }
+
+    [Theory]
+    // 二本の線で結ぶ場合と、下のノードから回り込んで結ぶ場合（描かれる線上の点と、描かれない点）
+    [InlineData(200, 0, 0, 100, 125, 25, -20, 50)]
+    [InlineData(0, 0, 150, 200, 90, 125, 90, 180)]
+    public void ALeftToTopConnectorIsHitOnlyOnTheLinesItDraws(int fromX, int fromY, int toX, int toY, int onX, int onY, int offX, int offY)
+    {
+        ClassNode from = new ClassNode { Location = new Point(fromX, fromY), Size = new Size(100, 50) };
+        ClassNode to = new ClassNode { Location = new Point(toX, toY), Size = new Size(100, 50) };
+        ClassConnector connector = new ClassConnector(from, to)
+        {
+            ConnectFromSide = ConnectionSide.LEFT,
+            ConnectToSide = ConnectionSide.TOP,
+            ConnectFromPoint = new Point(from.Left, from.Top + 25),
+            ConnectToPoint = new Point(to.Left + 50, to.Top)
+        };
+        Assert.True(connector.distFromPoint(new Point(onX, onY)) < 2);
+        Assert.True(connector.distFromPoint(new Point(offX, offY)) > 10);
     }
 
     #endregion

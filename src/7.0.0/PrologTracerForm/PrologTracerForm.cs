@@ -1278,7 +1278,7 @@ namespace ElriBex.PrologTracer
                         {
                             foreach (object childArgument in attrubuteTerm.Args)
                             {
-                                updateFlg = checkUpdateOpenStructureSub(childArgument);
+                                updateFlg |= checkUpdateOpenStructureSub(childArgument);
                             }
                         }
                     }
@@ -1396,7 +1396,7 @@ namespace ElriBex.PrologTracer
                         {
                             foreach (object childArgument in attrubuteTerm.Args)
                             {
-                                updateFlg = checkUpdateCloseStructureSub(childArgument);
+                                updateFlg |= checkUpdateCloseStructureSub(childArgument);
                             }
                         }
                     }
@@ -2486,9 +2486,9 @@ namespace ElriBex.PrologTracer
                         return true;
                     }
                 }
-                else
+                else if (checkVariableUpdated((Term)term.Args[i], find, replacewith))
                 {
-                    return checkVariableUpdated((Term)term.Args[i], find, replacewith);
+                    return true;
                 }
             }
             return false;
@@ -2505,9 +2505,9 @@ namespace ElriBex.PrologTracer
             }
             for (int i = 0; i < term.Args.Count; i++)
             {
-                if (!(term.Args[i] is string))
+                if (!(term.Args[i] is string) && checkVariableUpdated((Term)term.Args[i], find, replacewith))
                 {
-                    return checkVariableUpdated((Term)term.Args[i], find, replacewith);
+                    return true;
                 }
             }
             return false;
@@ -2528,9 +2528,12 @@ namespace ElriBex.PrologTracer
                 {
                     return true;
                 }
-                for (int i = 0; i < ((Term)oldTerm).Args.Count; i++)
+                for (int i = 0; i < Math.Min(((Term)oldTerm).Args.Count, ((Term)newTerm).Args.Count); i++)
                 {
-                    return checkVariableUpdatedSub(((Term)oldTerm).Args[i], ((Term)newTerm).Args[i]);
+                    if (checkVariableUpdatedSub(((Term)oldTerm).Args[i], ((Term)newTerm).Args[i]))
+                    {
+                        return true;
+                    }
                 }
             }
             return false;
@@ -2668,6 +2671,10 @@ namespace ElriBex.PrologTracer
                             return false;
                         }
                     }
+                }
+                else
+                {
+                    return false;
                 }
             }
             else
@@ -3854,6 +3861,10 @@ namespace ElriBex.PrologTracer
             {
                 PrologData tempData = new PrologData();
                 tempData.Data = data;
+                if (setRootNodeGUID)
+                {
+                    tempData.RootNodeGUID = rootNodeGUID;
+                }
                 dataList.Add(tempData);
             }
             return dataList;
@@ -4988,7 +4999,7 @@ namespace ElriBex.PrologTracer
 
                 Encoding fileCode = Program.GetCode(getFileStream);
                 String readLine = "";
-                using (StreamReader reader = new StreamReader(path, fileCode))
+                using (StreamReader reader = new StreamReader(path, fileCode ?? Encoding.UTF8))
                 {
                     while ((readLine = reader.ReadLine()) != null)
                     {
@@ -5021,7 +5032,7 @@ namespace ElriBex.PrologTracer
 
                 Encoding fileCode = Program.GetCode(getFileStream);
                 String readLine = "";
-                using (StreamReader reader = new StreamReader(path, fileCode))
+                using (StreamReader reader = new StreamReader(path, fileCode ?? Encoding.UTF8))
                 {
                     while ((readLine = reader.ReadLine()) != null)
                     {

@@ -1479,8 +1479,10 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             if (left.X < right.X && left.Y > right.Y)
             {//右上から右下へいく時
                 pt1 = new Point(pt1.X, right.Y);
+                pt2 = pt1;
+                pt3 = pt1;
             }
-            if (left.X < right.X && left.Y < right.Y &&
+            else if (left.X < right.X && left.Y < right.Y &&
                 leftN.Right < right.X)
             {
                 fore = (leftN.Right + rightN.Left) / 2;
@@ -1489,13 +1491,32 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             }
             else
             {
-                if (right.X > leftN.Left - space)
+                fore = (leftN.Top + rightN.Bottom) / 2;
+
+                //描画と同じ分岐で座標を決める
+                if (right.X > leftN.Left)
                 {
-                    pt2 = new Point(leftN.Left - space, left.Y - space);
+                    if (rightN.Left > leftN.Left)
+                    {
+                        pt2 = new Point(leftN.Left - space, pt1.Y);
+                    }
+                    else
+                    {
+                        pt1 = new Point(pt1.X, fore);
+                        pt2 = new Point(right.X - space, pt1.Y);
+                    }
                 }
                 else
                 {
-                    pt2 = new Point(rightN.Left - space, left.Y - space);
+                    if (leftN.Top > rightN.Bottom)
+                    {
+                        pt1 = new Point(left.X, fore);
+                    }
+                    else if (left.Y >= rightN.Top && left.Y <= rightN.Bottom)
+                    {
+                        pt1 = new Point(left.X, rightN.Top - space);
+                    }
+                    pt2 = new Point(rightN.Left - space, pt1.Y);
                 }
                 pt3 = new Point(pt2.X, right.Y);
             }
