@@ -109,9 +109,7 @@ public class ViewTests
 
     private static string WriteTwoTrees()
     {
-        string path = NewFile();
-        File.WriteAllText(path, TwoTrees);
-        return path;
+        return Ui.WriteTrace(TwoTrees, new UTF8Encoding(false));
     }
 
     #region マウス
