@@ -157,13 +157,12 @@ namespace ElriBex.PrologTracer
 		public static void parseData( List<string> data )
 		{
 			// ツリーを生成する
-			string[] arr = data.ToArray();
 			List<Tree> treeData = new List<Tree>();
 			tree = new List<Tree>();
 			int cnt = 0;
 
 			string rootGUID = "";
-			foreach( string s in arr )
+			foreach( string s in data )
 			{
 				if ( s != "")
 				{
@@ -237,23 +236,22 @@ namespace ElriBex.PrologTracer
 			
 			foreach (Tree it in tree)
 			{
-				//Mod 0528-2 iterをfailさせてしまい、ルートがないdataを参照してしまう箇所の回避用
+				//iterをfailさせてしまい、ルートがないdataを参照してしまう箇所の回避用
 				if (t.RootNodeGUID == it.RootNodeGUID && !(t.Data == "root" || it.Data == "root"))
 				{
-					string tstr1 = rettoken(t.Token, 0, t.Token.Count - 2);
-					string itstr1 = rettoken(it.Token, 0, it.Token.Count - 2);
-					string tstr2 = rettoken(t.Token, t.Token.Count - 1, t.Token.Count);
-					string itstr2 = rettoken(it.Token, it.Token.Count - 1, it.Token.Count);
+					string tPrefix = rettoken(t.Token, 0, t.Token.Count - 2);
+					string itPrefix = rettoken(it.Token, 0, it.Token.Count - 2);
+					string tIndex = rettoken(t.Token, t.Token.Count - 1, t.Token.Count);
+					string itIndex = rettoken(it.Token, it.Token.Count - 1, it.Token.Count);
 
-					if (t.Data != it.Data && tstr1 == itstr1 && !t.Flag)
+					if (t.Data != it.Data && tPrefix == itPrefix && !t.Flag)
 					{
-						if (Convert.ToInt32(tstr2) < Convert.ToInt32(itstr2) && tstr2 != itstr2)
+						if (Convert.ToInt32(tIndex) < Convert.ToInt32(itIndex) && tIndex != itIndex)
 						{
 							head = CreateTerm(t);
 							body.Add(CreateTerm(it));
 
-							Clause wkClause = new Clause(head, body);
-							clause = wkClause;
+							clause = new Clause(head, body);
 						}
 					}
 				}
@@ -264,9 +262,9 @@ namespace ElriBex.PrologTracer
 		public static Term CreateTerm(Tree tree)
 		{
 			Term t = new Term();
-			if (tree.Flag && f == false)
+			if (tree.Flag && creatingNegation == false)
 			{
-				f = true;
+				creatingNegation = true;
 				t.Args.Add(CreateTerm(tree));
 				t.Name = @"\+";
 				t.Fail = true;
@@ -275,7 +273,7 @@ namespace ElriBex.PrologTracer
 				t.ProtestFlg = tree.ProtestFlg;
 				t.ProtestIndex = tree.ProtestIndex;
 				t.RootNodeGUID = tree.RootNodeGUID;
-				f = false;
+				creatingNegation = false;
 			}
 			else
 			{
@@ -354,13 +352,13 @@ namespace ElriBex.PrologTracer
 
 		public static List<string> strtoken(string s)
 		{
-			int use = 0;
+			int depth = 0;
 			string t = "";
 			List<string> tlist = new List<string>();
 			for( int cnt = 0; cnt < s.Length; cnt++)
 			{
 				t = t + s[cnt];
-				if ( use == 0 )
+				if ( depth == 0 )
 				{
 					if (s[cnt].ToString() == ",")
 					{
@@ -370,11 +368,11 @@ namespace ElriBex.PrologTracer
 				}
 				if ( s[cnt].ToString() == "(" )
 				{
-					use ++;
+					depth ++;
 				}
 				else if ( s[cnt].ToString() == ")" )
 				{
-					use --;
+					depth --;
 				}
 			}
 			tlist.Add(t);
@@ -417,49 +415,49 @@ namespace ElriBex.PrologTracer
 		public static Tree SearchParent(List<Tree> tree, Tree t)
 		{
 			//class定義 
-			Tree rchild = new Tree();
+			Tree parent = new Tree();
 			//引数で受け取ったtreeから親を探し返す
 			
 			//indexは何個点がついているかで判定
 			int cnt = t.Data.Length - t.Data.Replace("o","").Length;
 			//data = "root"の場合は親がない
-			if (rchild.Data == "root")
+			if (parent.Data == "root")
 			{
-				rchild.Data = "null";
+				parent.Data = "null";
 			}
 			//indexの長さ2以下の場合(data = root or 02)は親がない
 			else if (cnt == 0)
 			{
-				rchild.Data = "null";
+				parent.Data = "null";
 			}
 			else
 			{
 				if (cnt == 1)
 				{
-					string str = "root";
+					string parentData = "root";
 					foreach (var p in tree)
 					{
-						if (t.RootNodeGUID == p.RootNodeGUID && str == p.Data)
+						if (t.RootNodeGUID == p.RootNodeGUID && parentData == p.Data)
 						{
-							rchild = p;
-							rchild.Data = "root";
+							parent = p;
+							parent.Data = "root";
 						}
 					}
 				}
 				else
 				{
-					string str = rettoken(t.Token, 0, t.Token.Count - 4);
+					string parentData = rettoken(t.Token, 0, t.Token.Count - 4);
 					foreach (var p in tree)
 					{
-						if (t.RootNodeGUID == p.RootNodeGUID && str == p.Data)
+						if (t.RootNodeGUID == p.RootNodeGUID && parentData == p.Data)
 						{
-							rchild = p;
+							parent = p;
 						}
 					}
 				}
 			}
 
-			return rchild;
+			return parent;
 		}
 
 		public static List<Tree> SearchChild(List<Tree> tree, Tree t)
@@ -467,7 +465,7 @@ namespace ElriBex.PrologTracer
 			List<Tree> l = new List<Tree>();
 			foreach (var p in tree)
 			{
-				//Mod 0528-3 ルートがまたがる不適切なチェックの回避用
+				//ルートがまたがる不適切なチェックの回避用
 				if (t.RootNodeGUID == p.RootNodeGUID && t == p.Parent && p.Data != t.Data)
 				{
 					l.Add(p);
@@ -480,18 +478,18 @@ namespace ElriBex.PrologTracer
 		{
 			string str = "";
 
-			int cnt = 0;
-			int idx = 0;
-			cnt = s.IndexOf(']');
-			idx = s.IndexOf("(");
-			if (cnt != -1 && idx != -1)
+			int bracketEnd = 0;
+			int parenStart = 0;
+			bracketEnd = s.IndexOf(']');
+			parenStart = s.IndexOf("(");
+			if (bracketEnd != -1 && parenStart != -1)
 			{
-				str = s.Substring(cnt+2, idx - cnt-2);
+				str = s.Substring(bracketEnd+2, parenStart - bracketEnd-2);
 			}
 			else
 			{
 				char[] delete = { ']', ',', ' ' };
-				str = s.Substring(cnt, s.Length - cnt);
+				str = s.Substring(bracketEnd, s.Length - bracketEnd);
 				str = str.TrimStart( delete );
 			}
 			return str;
@@ -538,13 +536,13 @@ namespace ElriBex.PrologTracer
 		public static string tdata(string s)
 		{
 			string t = "";
-			int cnt = -1;
-			int idx = -1;
-			cnt = s.IndexOf('[');
-			idx = s.IndexOf(']');
-			if (cnt != -1 && idx != -1)
+			int bracketStart = -1;
+			int bracketEnd = -1;
+			bracketStart = s.IndexOf('[');
+			bracketEnd = s.IndexOf(']');
+			if (bracketStart != -1 && bracketEnd != -1)
 			{
-				t = s.Substring(cnt + 1, idx - cnt - 1).Replace(",","").Replace(" ","");
+				t = s.Substring(bracketStart + 1, bracketEnd - bracketStart - 1).Replace(",","").Replace(" ","");
 			}
 			return t;
 		}
@@ -552,13 +550,13 @@ namespace ElriBex.PrologTracer
 		{
 			string t = "";
 			List<string> list = new List<string>();
-			int cnt = -1;
-			int idx = -1;
-			cnt = s.IndexOf('[');
-			idx = s.IndexOf(']');
-			if (cnt != -1 && idx != -1)
+			int bracketStart = -1;
+			int bracketEnd = -1;
+			bracketStart = s.IndexOf('[');
+			bracketEnd = s.IndexOf(']');
+			if (bracketStart != -1 && bracketEnd != -1)
 			{
-				t = s.Substring(cnt + 1, idx - cnt - 1).Replace(" ", "");
+				t = s.Substring(bracketStart + 1, bracketEnd - bracketStart - 1).Replace(" ", "");
 				string[] a = t.Split(',');
 				for (int i = 0; i < a.Length; i++)
 				{
@@ -585,28 +583,28 @@ namespace ElriBex.PrologTracer
 
 		public static bool SetFlag(Tree tree)
 		{
-			int cut1 = -2;
-			int cut2 = -2;
-			bool c = false;
+			int lastE = -2;
+			int lastR = -2;
+			bool fail = false;
 			if (tree.Token.Count > 1)
 			{
-				cut1 = tree.Token.LastIndexOf("e");
-				if (cut1 == tree.Token.Count - 2)
+				lastE = tree.Token.LastIndexOf("e");
+				if (lastE == tree.Token.Count - 2)
 				{
-					c = true;
-					if (tree.Token[cut1 - 2].Equals("r"))
+					fail = true;
+					if (tree.Token[lastE - 2].Equals("r"))
 					{
 						tree.ProtestFlg = true;
 					}
 				}
-				cut2 = tree.Token.LastIndexOf("r");
-				if (cut2 == tree.Token.Count - 2)
+				lastR = tree.Token.LastIndexOf("r");
+				if (lastR == tree.Token.Count - 2)
 				{
-					c = true;
+					fail = true;
 					tree.ProtestFlg = true;
 				}
 			}
-			return c;
+			return fail;
 		}
 
 		public void resetTerm(List<string> data)
@@ -864,7 +862,7 @@ namespace ElriBex.PrologTracer
 			return null;
 		}
 
-		// Mod 0212 forfail対応
+		// forfail対応
 		public static List<Tree> ComplementProtest(List<Tree> tree)
 		{
 			string currentRootNodeGUID = "";
@@ -897,7 +895,7 @@ namespace ElriBex.PrologTracer
 						t.Token.Add(insertTokenId.ToString());
 
 
-						//Mod 0528 1-2行目のDAGにある再試行させられているノードで、本来のノード番号で再試行されられない問題の回避用
+						//1-2行目のDAGにある再試行させられているノードで、本来のノード番号で再試行されられない問題の回避用
 						int parentIndex = -1;
 						foreach (Tree t2 in tree)
 						{
@@ -918,16 +916,16 @@ namespace ElriBex.PrologTracer
 							newToken.Add (s);
 						}
 
-						var sb2 = new System.Text.StringBuilder ();
+						var sb = new System.Text.StringBuilder ();
 						foreach (string s in t.Token) {
-							sb2.Append (s);
-							sb2.Append(",");
+							sb.Append (s);
+							sb.Append(",");
 						}
-						if ( sb2.Length > 0 )
+						if ( sb.Length > 0 )
 						{
-							sb2.Remove (sb2.Length - 1, 1);
+							sb.Remove (sb.Length - 1, 1);
 						}
-						t.Data = tdata("[" + sb2.ToString() + "]");
+						t.Data = tdata("[" + sb.ToString() + "]");
 
 						ChildComplementProtest(tree, oldToken, newToken, currentRootNodeGUID);
 
@@ -945,10 +943,10 @@ namespace ElriBex.PrologTracer
 			{
 				if (0 == string.Compare(currentRootNodeGUID, c.RootNodeGUID) && prefixSearchToken(c.Token, oldToken))
 				{
-					var newToeknWk = new List<string>();
+					var newTokenWk = new List<string>();
 					foreach (string s in newToken)
 					{
-						newToeknWk.Add(s);
+						newTokenWk.Add(s);
 					}
 
 					//末端に e,ms が存在しない場合は補完する
@@ -962,9 +960,9 @@ namespace ElriBex.PrologTracer
 							{
 								for (int j = cnt; j < c.Token.Count; j++)
 								{
-									newToeknWk.Add(c.Token[j]);
+									newTokenWk.Add(c.Token[j]);
 								}
-								c.Token = newToeknWk;
+								c.Token = newTokenWk;
 
 								var sb = new System.Text.StringBuilder();
 								foreach (string s in c.Token)
@@ -1099,15 +1097,15 @@ namespace ElriBex.PrologTracer
 				int index = 1;
 				int count = 0;
 				bool isFind = false;
-				var t = new List<string>();
+				var parentToken = new List<string>();
 				for (int i = 0; i < c.Token.Count - 4; i++)
 				{
-					t.Add(c.Token[i]);
+					parentToken.Add(c.Token[i]);
 				}
 				foreach (Tree t2 in tree)
 				{
 					count++;
-					if (0 == string.Compare(c.RootNodeGUID, t2.RootNodeGUID) && prefixSearchToken(t2.Token, t))
+					if (0 == string.Compare(c.RootNodeGUID, t2.RootNodeGUID) && prefixSearchToken(t2.Token, parentToken))
 					{
 						isFind = true;
 						index = count;
@@ -1192,6 +1190,6 @@ namespace ElriBex.PrologTracer
 			return sb.ToString();
 		}
 
-		public static bool f = false;
+		public static bool creatingNegation = false;
 	}
 }

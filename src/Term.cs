@@ -131,12 +131,12 @@ namespace ElriBex.PrologTracer {
                     }
                     iRow = iRow + i + 1;
                 } else {
-                    int h0 = CountString(InsertString(((Term)obj).Name.ToString(), Environment.NewLine, linebreak), Environment.NewLine) + 1;
-                    int h1 = ((Term)obj).GetRowHeight(linebreak);
-                    if (h0 < h1) {
-                        iRow += h1;
+                    int nameRows = CountString(InsertString(((Term)obj).Name, Environment.NewLine, linebreak), Environment.NewLine) + 1;
+                    int argRows = ((Term)obj).GetRowHeight(linebreak);
+                    if (nameRows < argRows) {
+                        iRow += argRows;
                     } else {
-                        iRow += h0;
+                        iRow += nameRows;
                     }
                 }
             }
@@ -151,13 +151,13 @@ namespace ElriBex.PrologTracer {
             while (strTemp.Length != 0) {
                 // 文字を最大文字数で切り取る
                 // 2バイト文字だったらその文字が見切れる可能性を解消するため、文字単位で切り取る
-                string strLeftBArray = LeftB(System.Text.Encoding.GetEncoding(932), strTemp, n * 2);
+                string strLeftB = LeftB(System.Text.Encoding.GetEncoding(932), strTemp, n * 2);
                 // 切り取った文字列を格納
-                strResult.Append(strLeftBArray);
+                strResult.Append(strLeftB);
 
                 // 指定した文字を挿入
                 strResult.Append(value);
-                strTemp = strTemp.Remove(0, strLeftBArray.Length);
+                strTemp = strTemp.Remove(0, strLeftB.Length);
             }
 
             // 末尾に挿入した文字列がある場合は除去
@@ -170,11 +170,11 @@ namespace ElriBex.PrologTracer {
 
         // 指定したバイト数分の文字を切り出す(ただしEncodingに依存)
         public string LeftB(System.Text.Encoding encoding, string s, int maxByteCount) {
-            byte[] Bs = encoding.GetBytes(s);
-            if (Bs.Length <= maxByteCount) {
+            byte[] bytes = encoding.GetBytes(s);
+            if (bytes.Length <= maxByteCount) {
                 return s;
             }
-            string left = s.Substring(0, encoding.GetString(Bs, 0, maxByteCount).Length);
+            string left = s.Substring(0, encoding.GetString(bytes, 0, maxByteCount).Length);
             for (; encoding.GetByteCount(left) > maxByteCount; 
                    left = left.Substring(0, left.Length-1)) {
                 // NOP
@@ -185,8 +185,7 @@ namespace ElriBex.PrologTracer {
             if (s2.Length <= 0) {
                 return s1.Length;
             }
-            int iRet = (s1.Length - s1.Replace(s2.ToString(), "").Length) / s2.Length;
-            return iRet;
+            return (s1.Length - s1.Replace(s2, "").Length) / s2.Length;
         }
 
         public virtual object Clone() {

@@ -27,14 +27,13 @@ namespace ElriBex.PrologTracer
 
         public virtual Clause Clone()
         {
-            Term tmp = new Term();
-            List<Term> argtmp = new List<Term>();
-            tmp = (Term)this.head.Clone();
+            List<Term> bodyClone = new List<Term>();
+            Term headClone = (Term)this.head.Clone();
             foreach(Term t in body)
             {
-                argtmp.Add((Term)t.Clone());
+                bodyClone.Add((Term)t.Clone());
             }
-            return new Clause(tmp, argtmp);
+            return new Clause(headClone, bodyClone);
         }
     }
 

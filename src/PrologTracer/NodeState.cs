@@ -59,10 +59,10 @@ namespace ElriBex.PrologTracer
                 this.attributeClosedHash = new System.Collections.Hashtable();
 
                 //クローンを生成
-                foreach (List<Term> obj in terms)
+                foreach (List<Term> termList in terms)
                 {
                     List<Term> clonedTerms = new List<Term>();
-                    foreach (Term t in obj)
+                    foreach (Term t in termList)
                     {
                         clonedTerms.Add((Term)t.Clone());
                     }
