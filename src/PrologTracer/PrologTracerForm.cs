@@ -492,7 +492,7 @@ namespace ElriBex.PrologTracer
                             }
                         }
                     }
-                    node.parchilsize();
+                    node.adjustParentChildSize();
 
                     if (preNode != null && childChange == false)
                     {

@@ -60,8 +60,8 @@ namespace ElriBex.UMLClassEditor.ClassNodes
         int[,] connectorToCount = new int[4, 3];
 
         protected StringFormat sfc = new StringFormat();
-        private Size temp = new Size();
-        bool flg = true;
+        private Size fittedSize = new Size();
+        bool firstDraw = true;
 
         private ArrayList glbArgLenAry = new ArrayList();
         public ClassNode()
@@ -243,26 +243,26 @@ namespace ElriBex.UMLClassEditor.ClassNodes
 
         public override bool NodeIntersectsWith(Rectangle rec)
         {
-            bool intercectFlg = false;
+            bool intersectFlg = false;
             if (!this.Visible)
                 return false;
 
             // 親の当たり判定
-            intercectFlg = new Rectangle(this.Location, this.Size).IntersectsWith(rec);
+            intersectFlg = new Rectangle(this.Location, this.Size).IntersectsWith(rec);
 
-            if (intercectFlg == true)
+            if (intersectFlg == true)
                 return true;
 
             // 子の当たり判定
             foreach (Node child in this.Child)
             {
-                intercectFlg = new Rectangle(child.Location, child.Size).IntersectsWith(rec);
+                intersectFlg = new Rectangle(child.Location, child.Size).IntersectsWith(rec);
 
-                if (intercectFlg == true)
+                if (intersectFlg == true)
                     return true;
             }
 
-            return intercectFlg;
+            return intersectFlg;
         }
 
         public int GetNameAndArgumentsHeight()
@@ -280,35 +280,35 @@ namespace ElriBex.UMLClassEditor.ClassNodes
         public int GetArgumentsHeight()
         {
             int rowsOfAttribute = 0;
-            int res;
+            int rows;
             int count;
             foreach (Object att in this.ArgumentList)
             {
                 if (att is String)
                 {
-                    res = 1;
+                    rows = 1;
                     string name = att.ToString();
                     if (name.Length > LINEBREAK)
                     {
                         int i = CountString(this.InsertString(name, Environment.NewLine, LINEBREAK), Environment.NewLine);
-                        res = res + i;
+                        rows = rows + i;
                     }
                 }
                 else
                 {
-                    res = ((Term)att).GetRowHeight(LINEBREAK);
-                    count = CountString(InsertString(((Term)att).Name.ToString(), Environment.NewLine, LINEBREAK), Environment.NewLine) + 1;
-                    int res2 = ((Term)att).GetRowHeight(LINEBREAK);
-                    if (count < res2)
+                    rows = ((Term)att).GetRowHeight(LINEBREAK);
+                    count = CountString(InsertString(((Term)att).Name, Environment.NewLine, LINEBREAK), Environment.NewLine) + 1;
+                    int termRows = ((Term)att).GetRowHeight(LINEBREAK);
+                    if (count < termRows)
                     {
-                        res = res2;
+                        rows = termRows;
                     }
                     else
                     {
-                        res = count;
+                        rows = count;
                     }
                 }
-                rowsOfAttribute += res * ((int)this.DrawFont.Size + 7);
+                rowsOfAttribute += rows * ((int)this.DrawFont.Size + 7);
             }
             return rowsOfAttribute;
         }
@@ -336,7 +336,7 @@ namespace ElriBex.UMLClassEditor.ClassNodes
 
 
             Term t = att as Term;
-            string str = t.Name.ToString();
+            string str = t.Name;
 
             if (t.Name.Length > LINEBREAK)
             {
@@ -354,16 +354,16 @@ namespace ElriBex.UMLClassEditor.ClassNodes
             this.attLocationList.Add(new AttLocation(atomRc, str, att));
 
             int tmpY = atomRc.Top;
-            int maxlen = attributeRc.Width - atomRc.Width;
+            int argsWidth = attributeRc.Width - atomRc.Width;
             int width = 0;
-            int fontsize;
-            int res;
+            int argHeight;
+            int rows;
             Rectangle attributeRc2;
             if (((Term)att).AttributeClosed)
             {
                 width = 3;
-                fontsize = (int)DrawFont.Size + 7;
-                attributeRc2 = new Rectangle(atomRc.Right, tmpY, maxlen, fontsize);
+                argHeight = (int)DrawFont.Size + 7;
+                attributeRc2 = new Rectangle(atomRc.Right, tmpY, argsWidth, argHeight);
                 DrawArguments(g, pen, attributeRc2, "...");
                 tmpY += attributeRc2.Height;
                 this.glbArgMaxLength = width;
@@ -375,8 +375,8 @@ namespace ElriBex.UMLClassEditor.ClassNodes
                 {
                     if (!(at is String))
                     {
-                        if (width < ((Term)at).Name.ToString().Length)
-                            width = ((Term)at).Name.ToString().Length;
+                        if (width < ((Term)at).Name.Length)
+                            width = ((Term)at).Name.Length;
 
                         if (width > LINEBREAK)
                             width = LINEBREAK;
@@ -385,114 +385,114 @@ namespace ElriBex.UMLClassEditor.ClassNodes
                 this.glbArgMaxLength = width;
             }
 
-            int fs = atomRc.Height % t.GetRowHeight(LINEBREAK);
+            int remainderHeight = atomRc.Height % t.GetRowHeight(LINEBREAK);
             {
                 int count = 0;
                 foreach (Object at in t.Args)
                 {
                     count++;
-                    fontsize = (int)DrawFont.Size + 7;
+                    argHeight = (int)DrawFont.Size + 7;
                     if (at is String)
                     {
-                        res = 1;
+                        rows = 1;
                         string sTmp = at.ToString();
                         if (sTmp.Length > LINEBREAK)
                         {
                             int cnt = CountString(this.InsertString(sTmp, Environment.NewLine, LINEBREAK), Environment.NewLine);
-                            res = res + cnt;
+                            rows = rows + cnt;
                         }
-                        fontsize = res * ((int)this.DrawFont.Size + 7);
-                        int nameRows = CountString(this.InsertString(((Term)att).Name.ToString(), Environment.NewLine, LINEBREAK), Environment.NewLine) + 1;
-                        int cnt2 = ((Term)att).GetRowHeight(LINEBREAK);
-                        if (cnt2 < nameRows)
+                        argHeight = rows * ((int)this.DrawFont.Size + 7);
+                        int nameRows = CountString(this.InsertString(((Term)att).Name, Environment.NewLine, LINEBREAK), Environment.NewLine) + 1;
+                        int termRows = ((Term)att).GetRowHeight(LINEBREAK);
+                        if (termRows < nameRows)
                         {
-                            int artot = 0;
-                            int arres = 0;
+                            int totalArgRows = 0;
+                            int thisArgRows = 0;
                             foreach (object tAt in t.Args)
                             {
                                 if (tAt is String)
                                 {
-                                    artot += CountString(this.InsertString(tAt.ToString(), Environment.NewLine, LINEBREAK), Environment.NewLine) + 1;
+                                    totalArgRows += CountString(this.InsertString(tAt.ToString(), Environment.NewLine, LINEBREAK), Environment.NewLine) + 1;
                                     if (at == tAt)
                                     {
-                                        arres = CountString(this.InsertString(tAt.ToString(), Environment.NewLine, LINEBREAK), Environment.NewLine) + 1;
+                                        thisArgRows = CountString(this.InsertString(tAt.ToString(), Environment.NewLine, LINEBREAK), Environment.NewLine) + 1;
                                     }
                                 }
                                 else
                                 {
-                                    artot += (((Term)tAt).GetRowHeight(LINEBREAK) < (CountString(this.InsertString(((Term)tAt).Name.ToString(), Environment.NewLine, LINEBREAK), Environment.NewLine) + 1)) ? CountString(this.InsertString(((Term)tAt).Name.ToString(), Environment.NewLine, LINEBREAK), Environment.NewLine) + 1 : ((Term)tAt).GetRowHeight(LINEBREAK);
+                                    totalArgRows += (((Term)tAt).GetRowHeight(LINEBREAK) < (CountString(this.InsertString(((Term)tAt).Name, Environment.NewLine, LINEBREAK), Environment.NewLine) + 1)) ? CountString(this.InsertString(((Term)tAt).Name, Environment.NewLine, LINEBREAK), Environment.NewLine) + 1 : ((Term)tAt).GetRowHeight(LINEBREAK);
                                     if (at == tAt)
                                     {
-                                        arres = ((Term)tAt).GetRowHeight(LINEBREAK);
+                                        thisArgRows = ((Term)tAt).GetRowHeight(LINEBREAK);
                                     }
                                 }
                             }
-                            fontsize = attributeRc.Height / artot * (arres);
+                            argHeight = attributeRc.Height / totalArgRows * (thisArgRows);
 
                         }
                         else
                         {
-                            int artot = 0;
-                            int arres = 0;
+                            int totalArgRows = 0;
+                            int thisArgRows = 0;
                             foreach (object tAt in t.Args)
                             {
                                 if (tAt is String)
                                 {
-                                    artot += CountString(this.InsertString(tAt.ToString(), Environment.NewLine, LINEBREAK), Environment.NewLine) + 1;
+                                    totalArgRows += CountString(this.InsertString(tAt.ToString(), Environment.NewLine, LINEBREAK), Environment.NewLine) + 1;
                                     if (at == tAt)
                                     {
-                                        arres = CountString(this.InsertString(tAt.ToString(), Environment.NewLine, LINEBREAK), Environment.NewLine) + 1;
+                                        thisArgRows = CountString(this.InsertString(tAt.ToString(), Environment.NewLine, LINEBREAK), Environment.NewLine) + 1;
                                     }
                                 }
                                 else
                                 {
-                                    artot += (((Term)tAt).GetRowHeight(LINEBREAK) < (CountString(this.InsertString(((Term)tAt).Name.ToString(), Environment.NewLine, LINEBREAK), Environment.NewLine) + 1)) ? CountString(this.InsertString(((Term)tAt).Name.ToString(), Environment.NewLine, LINEBREAK), Environment.NewLine) + 1 : ((Term)tAt).GetRowHeight(LINEBREAK);
+                                    totalArgRows += (((Term)tAt).GetRowHeight(LINEBREAK) < (CountString(this.InsertString(((Term)tAt).Name, Environment.NewLine, LINEBREAK), Environment.NewLine) + 1)) ? CountString(this.InsertString(((Term)tAt).Name, Environment.NewLine, LINEBREAK), Environment.NewLine) + 1 : ((Term)tAt).GetRowHeight(LINEBREAK);
                                     if (at == tAt)
                                     {
-                                        arres = ((Term)tAt).GetRowHeight(LINEBREAK);
+                                        thisArgRows = ((Term)tAt).GetRowHeight(LINEBREAK);
                                     }
                                 }
                             }
-                            fontsize = attributeRc.Height / artot * (arres);
+                            argHeight = attributeRc.Height / totalArgRows * (thisArgRows);
                         }
 
                     }
                     else
                     {
-                        res = ((Term)at).GetRowHeight(LINEBREAK);
-                        int res2 = CountString(this.InsertString(((Term)at).Name.ToString(), Environment.NewLine, LINEBREAK), Environment.NewLine) + 1;
-                        if (res < res2)
+                        rows = ((Term)at).GetRowHeight(LINEBREAK);
+                        int nameRows = CountString(this.InsertString(((Term)at).Name, Environment.NewLine, LINEBREAK), Environment.NewLine) + 1;
+                        if (rows < nameRows)
                         {
-                            res = res2;
-                            int res3 = t.GetRowHeight(LINEBREAK);
-                            if (res < res3)
+                            rows = nameRows;
+                            int termRows = t.GetRowHeight(LINEBREAK);
+                            if (rows < termRows)
                             {
-                                fontsize = attributeRc.Height / res3 * (res);
+                                argHeight = attributeRc.Height / termRows * (rows);
                             }
                             else
                             {
-                                fontsize = attributeRc.Height;
+                                argHeight = attributeRc.Height;
                             }
                         }
                         else
                         {
-                            int res3 = t.GetRowHeight(LINEBREAK);
-                            if (res < res3)
+                            int termRows = t.GetRowHeight(LINEBREAK);
+                            if (rows < termRows)
                             {
-                                fontsize = attributeRc.Height / res3 * (res);
+                                argHeight = attributeRc.Height / termRows * (rows);
                             }
                             else
                             {
-                                fontsize = res * ((int)this.DrawFont.Size + 7);
+                                argHeight = rows * ((int)this.DrawFont.Size + 7);
                             }
                         }
                     }
                     if (count == t.Args.Count)
                     {
-                        fontsize += fs;
+                        argHeight += remainderHeight;
                     }
 
-                    attributeRc2 = new Rectangle(atomRc.Right, tmpY, maxlen, fontsize);
+                    attributeRc2 = new Rectangle(atomRc.Right, tmpY, argsWidth, argHeight);
                     DrawArguments(g, pen, attributeRc2, at);
                     tmpY += attributeRc2.Height;
 
@@ -537,8 +537,8 @@ namespace ElriBex.UMLClassEditor.ClassNodes
                 {
                     if (!(at is String))
                     {
-                        if (width < ((Term)at).Name.ToString().Length)
-                            width = ((Term)at).Name.ToString().Length;
+                        if (width < ((Term)at).Name.Length)
+                            width = ((Term)at).Name.Length;
 
                         if (width > LINEBREAK)
                             width = LINEBREAK;
@@ -547,30 +547,30 @@ namespace ElriBex.UMLClassEditor.ClassNodes
                 }
 
                 int posY = nameRc.Bottom;
-                int res;
+                int rows;
                 foreach (Object at in this.ArgumentList)
                 {
                     if (at is String)
                     {
-                        res = 1;
+                        rows = 1;
                         string str = at.ToString();
                         if (str.Length > LINEBREAK)
                         {
                             int i = CountString(this.InsertString(str, Environment.NewLine, LINEBREAK), Environment.NewLine);
-                            res = res + i;
+                            rows = rows + i;
                         }
                     }
                     else
                     {
-                        res = ((Term)at).GetRowHeight(LINEBREAK);
-                        int res2 = CountString(this.InsertString(((Term)at).Name.ToString(), Environment.NewLine, LINEBREAK), Environment.NewLine) + 1;
-                        if (res < res2)
+                        rows = ((Term)at).GetRowHeight(LINEBREAK);
+                        int nameRows = CountString(this.InsertString(((Term)at).Name, Environment.NewLine, LINEBREAK), Environment.NewLine) + 1;
+                        if (rows < nameRows)
                         {
-                            res = res2;
+                            rows = nameRows;
                         }
                     }
 
-                    Rectangle attributeRc = new Rectangle(nameRc.Left, posY, this.Size.Width, res * ((int)this.DrawFont.Size + 7));
+                    Rectangle attributeRc = new Rectangle(nameRc.Left, posY, this.Size.Width, rows * ((int)this.DrawFont.Size + 7));
                     this.DrawArguments(g, pen, attributeRc, at);
 
                     posY = attributeRc.Bottom;
@@ -578,11 +578,11 @@ namespace ElriBex.UMLClassEditor.ClassNodes
                 }
             }
 
-            if (this.flg == true)
+            if (this.firstDraw == true)
             {
-                this.parchilsize();
+                this.adjustParentChildSize();
                 this.MinimumSize = Size;
-                this.flg = false;
+                this.firstDraw = false;
             }
 
             if (this.VisibleConnectIcon)
@@ -628,12 +628,12 @@ namespace ElriBex.UMLClassEditor.ClassNodes
             return ConnectionRange.Unknown;
         }
 
-        public Point conteinConnectIcon(int x, int y)
+        public Point containConnectIcon(int x, int y)
         {
-            return this.conteinConnectIcon(new Point(x, y));
+            return this.containConnectIcon(new Point(x, y));
         }
 
-        public Point conteinConnectIcon(Point pt)
+        public Point containConnectIcon(Point pt)
         {
             int width = this.Size.Width / 4;
             int height = this.Size.Height / 4;
@@ -667,9 +667,9 @@ namespace ElriBex.UMLClassEditor.ClassNodes
 
         public void SizeSet()
         {
-            int otherwidth = 30;
-            temp = this.Size;
-            if (name.ToString().Length > LINEBREAK)
+            int paddingWidth = 30;
+            fittedSize = this.Size;
+            if (name.Length > LINEBREAK)
             {
                 ArgLen(LINEBREAK);
             }
@@ -695,17 +695,17 @@ namespace ElriBex.UMLClassEditor.ClassNodes
                     }
                     else
                     {
-                        if (((Term)at).Name.ToString().Length > LINEBREAK)
+                        if (((Term)at).Name.Length > LINEBREAK)
                         {
                             ArgLen(LINEBREAK);
                         }
                         else
                         {
-                            ArgLen(((Term)at).Name.ToString().Length);
+                            ArgLen(((Term)at).Name.Length);
                         }
                         glbArgIndex = 0;
-                        ArgLen(retarglen(at));
-                        otherwidth = 70;
+                        ArgLen(getArgLength(at));
+                        paddingWidth = 70;
                     }
                 }
             }
@@ -718,18 +718,18 @@ namespace ElriBex.UMLClassEditor.ClassNodes
             {
                 argLen = len;
             }
-            if (argLen > LINEBREAK && otherwidth != 70)
+            if (argLen > LINEBREAK && paddingWidth != 70)
             {
                 argLen = LINEBREAK;
             }
-            temp.Width = (argLen) * 12 + otherwidth;
-            temp.Height = this.GetNameAndArgumentsHeight();
-            this.Size = temp;
+            fittedSize.Width = (argLen) * 12 + paddingWidth;
+            fittedSize.Height = this.GetNameAndArgumentsHeight();
+            this.Size = fittedSize;
             this.MinimumSize = Size;
 
         }
 
-        public int retarglen(object att)
+        public int getArgLength(object att)
         {
 
             int len = 0;
@@ -741,7 +741,7 @@ namespace ElriBex.UMLClassEditor.ClassNodes
 
             int argMaxLen = 0;
             Term t = att as Term;
-            len = t.Name.ToString().Length;
+            len = t.Name.Length;
             if (len > LINEBREAK)
             {
                 len = LINEBREAK;
@@ -775,7 +775,7 @@ namespace ElriBex.UMLClassEditor.ClassNodes
                 else
                 {
                     glbArgIndex++;
-                    int newlen = retarglen(tAt);
+                    int newlen = getArgLength(tAt);
                     if (argMaxLen < newlen)
                     {
                         argMaxLen = newlen;
@@ -798,14 +798,13 @@ namespace ElriBex.UMLClassEditor.ClassNodes
             return len + argMaxLen;
         }
 
-        public void parchilsize()
+        public void adjustParentChildSize()
         {
             if (this.Child != null)
             {
                 foreach (ClassNode cn in this.Child)
                 {
-                    Size tmpsize = new Size();
-                    tmpsize = this.Size;
+                    Size tmpsize = this.Size;
                     if (cn.Size.Width > this.Size.Width)
                     {
                         tmpsize.Width = cn.Width;
@@ -822,8 +821,7 @@ namespace ElriBex.UMLClassEditor.ClassNodes
             {
                 if (this.Parent != null)
                 {
-                    Size tmpsize = new Size();
-                    tmpsize = this.Size;
+                    Size tmpsize = this.Size;
                     if (this.Parent.Size.Width > this.Size.Width)
                     {
                         tmpsize.Width = this.Parent.Width;
@@ -875,7 +873,7 @@ namespace ElriBex.UMLClassEditor.ClassNodes
         public int CountString(string s1, string s2)
         {
             if (s2.Length <= 0) return s1.Length;
-            return (s1.Length - s1.Replace(s2.ToString(), "").Length) / s2.Length;
+            return (s1.Length - s1.Replace(s2, "").Length) / s2.Length;
         }
 
         public Object getAttributeName(Point point)

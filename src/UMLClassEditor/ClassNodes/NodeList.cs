@@ -15,11 +15,11 @@ namespace ElriBex.UMLClassEditor.ClassNodes
                 throw new ArgumentException("ClassNode以外のノードを登録しようとしました。");
         }
 
-        public Point contianConnectPoint(Point pt)
+        public Point containConnectPoint(Point pt)
         {
             foreach (ClassNode node in this)
             {
-                Point temp = node.conteinConnectIcon(pt);
+                Point temp = node.containConnectIcon(pt);
 
                 if (!temp.Equals(new Point(-1, -1)))
                     return temp;
@@ -28,11 +28,11 @@ namespace ElriBex.UMLClassEditor.ClassNodes
             return new Point(-1, -1);
         }
 
-        public ClassNode contianConnectPointNode(Point pt)
+        public ClassNode containConnectPointNode(Point pt)
         {
             foreach (ClassNode node in this)
             {
-                Point temp = node.conteinConnectIcon(pt);
+                Point temp = node.containConnectIcon(pt);
 
                 if (!temp.Equals(new Point(-1, -1)))
                     return node;

@@ -146,9 +146,9 @@ namespace ElriBex.UMLClassEditor.UMLClassEditorChartControl
 				//コネクト可能点があれば、接続フラグOn
 				if (connectMode)
 				{
-					if (!((ElriBex.UMLClassEditor.ClassNodes.NodeList)this.NodeList).contianConnectPoint(mouseDownPt).Equals(new Point(-1, -1)))
+					if (!((ElriBex.UMLClassEditor.ClassNodes.NodeList)this.NodeList).containConnectPoint(mouseDownPt).Equals(new Point(-1, -1)))
 					{
-						this.fromConPt = ((ElriBex.UMLClassEditor.ClassNodes.NodeList)this.NodeList).contianConnectPoint(mouseDownPt);
+						this.fromConPt = ((ElriBex.UMLClassEditor.ClassNodes.NodeList)this.NodeList).containConnectPoint(mouseDownPt);
 						return;
 					}
 				}
@@ -275,8 +275,8 @@ namespace ElriBex.UMLClassEditor.UMLClassEditorChartControl
 			if (nodeList.EndDragList() != 0)
 			{
 				//--------------
-				//ドラッグ開始ノード
-				ElriBex.ChartControl.Nodes.Node from = nodeList.ContainsList(new System.Drawing.Point(e.X, e.Y), mouseDownNode);
+				//ドラッグ先ノード
+				ElriBex.ChartControl.Nodes.Node dropTargetNode = nodeList.ContainsList(new System.Drawing.Point(e.X, e.Y), mouseDownNode);
 
 				//マウスダウンと同じ場所でマウスアップしたら
 				if ((mouseDownPt.X == e.X) && (mouseDownPt.Y == e.Y))
@@ -314,8 +314,8 @@ namespace ElriBex.UMLClassEditor.UMLClassEditorChartControl
 				else
 				{
 					//--------------
-					//ドラッグ先ノード
-					ElriBex.ChartControl.Nodes.Node to = nodeList.ContainsList(currentPt, from);
+					//ドラッグしたノード
+					ElriBex.ChartControl.Nodes.Node draggedNode = nodeList.ContainsList(currentPt, dropTargetNode);
 					//--------------
 
 					//マルチドラッグできるのでマルチドラッグで
@@ -324,14 +324,14 @@ namespace ElriBex.UMLClassEditor.UMLClassEditorChartControl
 					{
 						NodeMultiDrag.Invoke(
 							this,
-							new ElriBex.ChartControl.Events.NodeMultiDragDropEventArgs(to, from, list, e));
+							new ElriBex.ChartControl.Events.NodeMultiDragDropEventArgs(draggedNode, dropTargetNode, list, e));
 					}
-					else if (to != null && NodeDragDrop != null)
+					else if (draggedNode != null && NodeDragDrop != null)
 					{
 						//ドラッグドロップイベント呼び出し
 						NodeDragDrop.Invoke(
 							this,
-							new ElriBex.ChartControl.Events.NodeDragDropEventArgs(to, from, e));
+							new ElriBex.ChartControl.Events.NodeDragDropEventArgs(draggedNode, dropTargetNode, e));
 					}
 				}
 			}
@@ -341,7 +341,7 @@ namespace ElriBex.UMLClassEditor.UMLClassEditorChartControl
 				if (conList.EndDragList() != 0)
 				{
 					//離された場所にコネクト線があったら
-					ElriBex.ChartControl.Connectors.Connector container = conList.ContainsList(new Point(e.X, e.Y));
+					ElriBex.ChartControl.Connectors.Connector clickedConnector = conList.ContainsList(new Point(e.X, e.Y));
 
 					//マウスダウンと同じ場所でマウスアップしたら
 					if ((mouseDownPt.X == e.X) && (mouseDownPt.Y == e.Y))
@@ -350,31 +350,31 @@ namespace ElriBex.UMLClassEditor.UMLClassEditorChartControl
 						//コネクトクリアして
 						this.ConnectorList.AllClearSelectConnector();
 
-						if (container != null)
+						if (clickedConnector != null)
 						{
 							//選択状態にして
-							if (!container.Selected)
+							if (!clickedConnector.Selected)
 							{
-								container.Selected = true;
+								clickedConnector.Selected = true;
 							}
 							else
 							{
-								container.Selected = false;
+								clickedConnector.Selected = false;
 							}
 
 							//クリックイベント呼び出し
 							if (ConnectorClick != null)
 							{
-								ConnectorClick.Invoke(this, new ElriBex.ChartControl.Events.ConnectorClickEventArgs(container, e));
+								ConnectorClick.Invoke(this, new ElriBex.ChartControl.Events.ConnectorClickEventArgs(clickedConnector, e));
 							}
 						}
 					}
 				}
 				else if (connectMode)
 				{
-					Point toConPt = ((ElriBex.UMLClassEditor.ClassNodes.NodeList)this.NodeList).contianConnectPoint(new Point(e.X, e.Y));
-					ElriBex.ChartControl.Nodes.Node node = ((ElriBex.UMLClassEditor.ClassNodes.NodeList)this.NodeList).contianConnectPointNode(mouseDownPt);
-					ElriBex.ChartControl.Nodes.Node connect_to_node = ((ElriBex.UMLClassEditor.ClassNodes.NodeList)this.NodeList).contianConnectPointNode(new Point(e.X, e.Y));
+					Point toConPt = ((ElriBex.UMLClassEditor.ClassNodes.NodeList)this.NodeList).containConnectPoint(new Point(e.X, e.Y));
+					ElriBex.ChartControl.Nodes.Node node = ((ElriBex.UMLClassEditor.ClassNodes.NodeList)this.NodeList).containConnectPointNode(mouseDownPt);
+					ElriBex.ChartControl.Nodes.Node connect_to_node = ((ElriBex.UMLClassEditor.ClassNodes.NodeList)this.NodeList).containConnectPointNode(new Point(e.X, e.Y));
 					if (!toConPt.Equals(new Point(-1, -1))
 						&& !(this.fromConPt.Equals(toConPt))
 						&& node != null
@@ -389,7 +389,7 @@ namespace ElriBex.UMLClassEditor.UMLClassEditorChartControl
 						ElriBex.ChartControl.Connectors.Connector con = conList.ContainsList(new Point(e.X, e.Y));
 						if (con != null && con is ElriBex.UMLClassEditor.ClassConnectors.ClassConnector && AddNodeToConnector != null)
 						{
-							AddNodeToConnector(this, new Events.AddNodeToConnectorEventArgs(((ElriBex.UMLClassEditor.ClassNodes.NodeList)this.NodeList).contianConnectPointNode(mouseDownPt),fromConPt, (ElriBex.UMLClassEditor.ClassConnectors.ClassConnector) con));
+							AddNodeToConnector(this, new Events.AddNodeToConnectorEventArgs(((ElriBex.UMLClassEditor.ClassNodes.NodeList)this.NodeList).containConnectPointNode(mouseDownPt),fromConPt, (ElriBex.UMLClassEditor.ClassConnectors.ClassConnector) con));
 						}
 						else if ((mouseDownPt.X == e.X) && (mouseDownPt.Y == e.Y))
 						{
