@@ -54,17 +54,13 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             }
             if (hasNAry)
             {
-                if (Connector.Direction == 2)
+                if (Connector.Direction == (int)ClassConnector.DirectionConst.SIDEWAY)
                 {
-                    //ここから、/////自関連でのNAryの初期表示差団//////
                     ConnectorPoint = (ConnectNodePoint.Y) <= connector.Center.Y ? new Point(connector.Center.X, connector.Center.Y - 10) : new Point(connector.Center.X, connector.Center.Y + 10);
-                    //////自関連でのNAryの初期表示差団/////ここまで
                 }
                 else
                 {
-                    //ここから、/////自関連でのNAryの初期表示差団//////
                     ConnectorPoint = (ConnectNodePoint.X) <= connector.Center.X ? new Point(connector.Center.X - 10, connector.Center.Y) : new Point(connector.Center.X + 10, connector.Center.Y);
-                    //////自関連でのNAryの初期表示差団/////ここまで
                 }
             }
             else

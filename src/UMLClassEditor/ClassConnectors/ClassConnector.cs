@@ -307,10 +307,10 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
                     break;
                 case ConnectionType.Aggregation:
                     this.drawAggregation(g);
-                    this.drawMultiply(g);
+                    this.drawMultiplicity(g);
                     break;
                 default:
-                    this.drawMultiply(g);
+                    this.drawMultiplicity(g);
                     break;
             }
         }
@@ -452,7 +452,7 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             g.FillPath(new SolidBrush(Color.White), path);//内側を白く塗りつぶす
         }
 
-        private void drawMultiply(Graphics g)
+        private void drawMultiplicity(Graphics g)
         {
             StringFormat format;   //書式
             string[] attrArr;       //属性値を分割した配列
@@ -555,7 +555,7 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
         private void drawTopToTop(Graphics g, Pen pen)
         {
             int space = this.getSpace();
-            int fore;
+            int mid;
             Point upper, lower;
             Node upperN, lowerN;
             Point pt1, pt2, pt3, pt4, pt5;
@@ -578,18 +578,18 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             pt1 = new Point(upper.X, upper.Y - space);
             if (lowerN.Left - space <= upper.X && upper.X <= lowerN.Right + space)
             {
-                fore = (upperN.Bottom + lowerN.Top) / 2;
+                mid = (upperN.Bottom + lowerN.Top) / 2;
                 if (lower.X > upper.X)
                 {
                     pt2 = new Point(upperN.Right + space, upper.Y - space);
-                    pt3 = new Point(upperN.Right + space, fore);
+                    pt3 = new Point(upperN.Right + space, mid);
                 }
                 else
                 {
                     pt2 = new Point(upperN.Left - space, upper.Y - space);
-                    pt3 = new Point(upperN.Left - space, fore);
+                    pt3 = new Point(upperN.Left - space, mid);
                 }
-                pt4 = new Point(lower.X, fore);
+                pt4 = new Point(lower.X, mid);
 
                 g.DrawLine(pen, upper, pt1);
                 g.DrawLine(pen, pt1, pt2);
@@ -610,7 +610,7 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
         private void drawTopToLeft(Graphics g, Pen pen)
         {
             int space = this.getSpace();
-            int fore = 0;
+            int mid = 0;
             Point right, left, top;
             Node rightN, leftN;
             if (ConnectFromSide == ConnectionSide.LEFT)
@@ -644,9 +644,9 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             else if (left.X < right.X && left.Y < right.Y &&
                 leftN.Right < right.X)
             {
-                fore = (leftN.Right + rightN.Left) / 2;
-                pt2 = new Point(fore, left.Y - space);
-                pt3 = new Point(fore, right.Y);
+                mid = (leftN.Right + rightN.Left) / 2;
+                pt2 = new Point(mid, left.Y - space);
+                pt3 = new Point(mid, right.Y);
 
                 g.DrawLine(pen, left, pt1);
                 g.DrawLine(pen, pt1, pt2);
@@ -655,7 +655,7 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             }
             else
             {
-                fore = (leftN.Top + rightN.Bottom) / 2;
+                mid = (leftN.Top + rightN.Bottom) / 2;
 
                 //分岐で座標を決める
                 if (right.X > leftN.Left)
@@ -667,7 +667,7 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
                     }
                     else
                     {
-                        pt1 = new Point(pt1.X, fore);
+                        pt1 = new Point(pt1.X, mid);
                         pt2 = new Point(right.X - space, pt1.Y);
                         pt3 = new Point(pt2.X, right.Y);
                     }
@@ -676,7 +676,7 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
                 {//右の辺から始まらない場合
                     if (leftN.Top > rightN.Bottom)
                     {//下ノードよりもleftの方がうえにある場合
-                        pt1 = new Point(left.X, fore);
+                        pt1 = new Point(left.X, mid);
                         pt2 = new Point(rightN.Left - space, pt1.Y);
                         pt3 = new Point(pt2.X, right.Y);
                     }
@@ -712,7 +712,7 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             {
                 space = 20; //20pix
             }
-            int fore = 0;
+            int mid = 0;
             int dist = 0;
             Point left, right, bottom;
             Node leftN, rightN;
@@ -746,9 +746,9 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             }
             else if (left.X < right.X && left.Y > right.Y && rightN.Left > left.X)
             {
-                fore = (rightN.Right + leftN.Left) / 2;
-                pt2 = new Point(fore, right.Y - space);
-                pt3 = new Point(fore, left.Y);
+                mid = (rightN.Right + leftN.Left) / 2;
+                pt2 = new Point(mid, right.Y - space);
+                pt3 = new Point(mid, left.Y);
 
                 g.DrawLine(pen, right, pt1);
                 g.DrawLine(pen, pt1, pt2);
@@ -764,12 +764,12 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
                 }
                 else
                 {
-                    fore = (leftN.Bottom + rightN.Top) / 2;
+                    mid = (leftN.Bottom + rightN.Top) / 2;
                     dist = rightN.Top - leftN.Bottom;
                     if (dist >= space)//真ん中に十分なスペースがある場合はそこを通過
                     {
-                        pt1 = new Point(pt1.X, fore);
-                        pt2 = new Point(left.X + space, fore);
+                        pt1 = new Point(pt1.X, mid);
+                        pt2 = new Point(left.X + space, mid);
                     }
                     else//真ん中が足りない場合は右ノードを迂回する。
                     {
@@ -791,7 +791,7 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
         private void drawTopToBottom(Graphics g, Pen pen)
         {
             int space = this.getSpace();
-            int fore = 0;
+            int mid = 0;
             int dist = 0;
             Point up, down, right, left, pt5;
             Node upN, downN;
@@ -818,9 +818,9 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             pt1 = new Point(down.X, down.Y - space);
             if (down.Y > up.Y)//真下から伸びてくる時
             {
-                fore = (downN.Top + upN.Bottom) / 2;
-                pt1 = new Point(pt1.X, fore);
-                pt2 = new Point(up.X, fore);
+                mid = (downN.Top + upN.Bottom) / 2;
+                pt1 = new Point(pt1.X, mid);
+                pt2 = new Point(up.X, mid);
 
                 g.DrawLine(pen, down, pt1);
                 g.DrawLine(pen, pt1, pt2);
@@ -828,12 +828,12 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             }
             else if (down.X > up.X)//斜め上から伸びてくる時
             {
-                fore = (downN.Left + upN.Right) / 2;
-                dist = fore - upN.Right;
+                mid = (downN.Left + upN.Right) / 2;
+                dist = mid - upN.Right;
                 if (dist >= space)
                 {
-                    pt2 = new Point(fore, down.Y - space);
-                    pt3 = new Point(fore, up.Y + space);
+                    pt2 = new Point(mid, down.Y - space);
+                    pt3 = new Point(mid, up.Y + space);
                 }
                 else
                 {
@@ -851,12 +851,12 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             }
             else
             {
-                fore = (downN.Right + upN.Left) / 2;
-                dist = upN.Left - fore;
+                mid = (downN.Right + upN.Left) / 2;
+                dist = upN.Left - mid;
                 if (dist >= space)
                 {
-                    pt2 = new Point(fore, down.Y - space);
-                    pt3 = new Point(fore, up.Y + space);
+                    pt2 = new Point(mid, down.Y - space);
+                    pt3 = new Point(mid, up.Y + space);
                 }
                 else
                 {
@@ -877,7 +877,7 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
         private void drawLeftToLeft(Graphics g, Pen pen)
         {
             int space = this.getSpace();
-            int fore;
+            int mid;
             Point first, second;
             Node firstN, secondN;
             Point pt1, pt2, pt3, pt4, pt5;
@@ -900,18 +900,18 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             pt1 = new Point(first.X - space, first.Y);
             if (firstN.Top - space <= second.Y && second.Y <= firstN.Bottom + space)
             {
-                fore = (firstN.Right + secondN.Left) / 2;
+                mid = (firstN.Right + secondN.Left) / 2;
                 if (first.Y < second.Y)
                 {
                     pt2 = new Point(first.X - space, firstN.Bottom + space);
-                    pt3 = new Point(fore, firstN.Bottom + space);
+                    pt3 = new Point(mid, firstN.Bottom + space);
                 }
                 else
                 {
                     pt2 = new Point(first.X - space, firstN.Top - space);
-                    pt3 = new Point(fore, firstN.Top - space);
+                    pt3 = new Point(mid, firstN.Top - space);
                 }
-                pt4 = new Point(fore, second.Y);
+                pt4 = new Point(mid, second.Y);
 
                 g.DrawLine(pen, first, pt1);
                 g.DrawLine(pen, pt1, pt2);
@@ -932,7 +932,7 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
         private void drawLeftToBottom(Graphics g, Pen pen)
         {
             int space = this.getSpace();
-            int fore;
+            int mid;
             Point up, left;
             Node upN, leftN;
             if (ConnectFromSide == ConnectionSide.BOTTOM)
@@ -959,10 +959,10 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             {
                 if (left.X > upN.Left - space)
                 {
-                    fore = (leftN.Bottom + upN.Top) / 2;
+                    mid = (leftN.Bottom + upN.Top) / 2;
                     pt1 = new Point(up.X - space, up.Y);
-                    pt2 = new Point(up.X - space, fore);
-                    pt3 = new Point(left.X, fore);
+                    pt2 = new Point(up.X - space, mid);
+                    pt3 = new Point(left.X, mid);
                 }
                 else
                 {
@@ -975,11 +975,11 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             }
             else
             {
-                fore = (upN.Left + leftN.Right) / 2;
+                mid = (upN.Left + leftN.Right) / 2;
                 if (leftN.Right <= upN.Left)
                 {
-                    pt1 = new Point(fore, up.Y);
-                    pt2 = new Point(fore, left.Y + space);
+                    pt1 = new Point(mid, up.Y);
+                    pt2 = new Point(mid, left.Y + space);
                     pt3 = new Point(left.X, pt2.Y);
 
                     g.DrawLine(pen, up, pt1);
@@ -1019,7 +1019,7 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
         private void drawLeftToRight(Graphics g, Pen pen)
         {
             int space = this.getSpace();
-            int fore;
+            int mid;
             int dist = 0;
             Point left, right;
             Node leftN, rightN;
@@ -1045,8 +1045,8 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
 
             if (left.X > right.X)//右から出て行く
             {
-                fore = (rightN.Right + leftN.Left) / 2 + this.shift;
-                pt1 = new Point(fore, right.Y);
+                mid = (rightN.Right + leftN.Left) / 2 + this.shift;
+                pt1 = new Point(mid, right.Y);
                 pt2 = new Point(pt1.X, left.Y);
 
                 g.DrawLine(pen, right, pt1);
@@ -1058,11 +1058,11 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
                 pt1 = new Point(right.X + space, right.Y);
                 if (left.Y < right.Y)
                 {
-                    fore = (leftN.Bottom + rightN.Top) / 2;
-                    dist = fore - leftN.Bottom;     //真ん中が十分かどうか判定
+                    mid = (leftN.Bottom + rightN.Top) / 2;
+                    dist = mid - leftN.Bottom;     //真ん中が十分かどうか判定
                     if (dist >= space)
                     {
-                        pt2 = new Point(pt1.X, fore);
+                        pt2 = new Point(pt1.X, mid);
                         pt3 = new Point(left.X - space, pt2.Y);
                     }
                     else
@@ -1080,11 +1080,11 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
                 }
                 else
                 {
-                    fore = (leftN.Top + rightN.Bottom) / 2;
-                    dist = fore - rightN.Bottom;    //真ん中が十分かどうかを判定
+                    mid = (leftN.Top + rightN.Bottom) / 2;
+                    dist = mid - rightN.Bottom;    //真ん中が十分かどうかを判定
                     if (dist >= space)
                     {
-                        pt2 = new Point(pt1.X, fore);
+                        pt2 = new Point(pt1.X, mid);
                         pt3 = new Point(leftN.Left - space, pt2.Y);
                     }
                     else
@@ -1114,7 +1114,7 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
         private void drawBottomToRight(Graphics g, Pen pen)
         {
             int space = this.getSpace();
-            int fore = 0;
+            int mid = 0;
             int dist = 0;
             Point down, right;
             Node downN, rightN;
@@ -1148,9 +1148,9 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             }
             else if (right.X < down.X && right.Y < down.Y && downN.Left > rightN.Right)
             {
-                fore = (downN.Left + rightN.Right) / 2;
-                pt2 = new Point(fore, down.Y + space);
-                pt3 = new Point(fore, right.Y);
+                mid = (downN.Left + rightN.Right) / 2;
+                pt2 = new Point(mid, down.Y + space);
+                pt3 = new Point(mid, right.Y);
 
                 g.DrawLine(pen, down, pt1);
                 g.DrawLine(pen, pt1, pt2);
@@ -1166,12 +1166,12 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
                 }
                 else
                 {
-                    fore = (rightN.Top + downN.Bottom) / 2;
+                    mid = (rightN.Top + downN.Bottom) / 2;
                     dist = rightN.Top - downN.Bottom;       //真ん中が十分かどうかを判定
                     if (dist >= space)//真ん中が十分がどうか
                     {
-                        pt1 = new Point(pt1.X, fore);
-                        pt2 = new Point(right.X + space, fore);
+                        pt1 = new Point(pt1.X, mid);
+                        pt2 = new Point(right.X + space, mid);
                     }
                     else//真ん中が足りないので迂回する。
                     {
@@ -1193,7 +1193,7 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
         private void drawBottomToBottom(Graphics g, Pen pen)
         {
             int space = this.getSpace();
-            int fore;
+            int mid;
             Point upper, lower;
             Node upperN, lowerN;
             Point pt1,pt2,pt3,pt4,pt5;
@@ -1216,18 +1216,18 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             pt1 = new Point(lower.X, lower.Y + space);
             if (lowerN.Left - space <= upper.X && upper.X <= lowerN.Right + space)
             {
-                fore = (upperN.Bottom + lowerN.Top) / 2;
+                mid = (upperN.Bottom + lowerN.Top) / 2;
                 if (lower.X < upper.X)
                 {
                     pt2 = new Point(lowerN.Right + space, lower.Y + space);
-                    pt3 = new Point(lowerN.Right + space, fore);
+                    pt3 = new Point(lowerN.Right + space, mid);
                 }
                 else
                 {
                     pt2 = new Point(lowerN.Left - space, lower.Y + space);
-                    pt3 = new Point(lowerN.Left - space, fore);
+                    pt3 = new Point(lowerN.Left - space, mid);
                 }
-                pt4 = new Point(upper.X, fore);
+                pt4 = new Point(upper.X, mid);
 
                 g.DrawLine(pen, lower, pt1);
                 g.DrawLine(pen, pt1, pt2);
@@ -1248,61 +1248,61 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
         private void drawRightToRight(Graphics g, Pen pen)
         {
             int space = this.getSpace();
-            int fore;
-            Point upper, lower;
-            Node upperN, lowerN;
+            int mid;
+            Point left, right;
+            Node leftN, rightN;
 
             if (ConnectFromPoint.X < ConnectToPoint.X)
             {
-                upper = ConnectFromPoint;
-                lower = ConnectToPoint;
-                upperN = From;
-                lowerN = To;
+                left = ConnectFromPoint;
+                right = ConnectToPoint;
+                leftN = From;
+                rightN = To;
             }
             else
             {
-                upper = ConnectToPoint;
-                lower = ConnectFromPoint;
-                upperN = To;
-                lowerN = From;
+                left = ConnectToPoint;
+                right = ConnectFromPoint;
+                leftN = To;
+                rightN = From;
             }
 
             Point pt1, pt2, pt3, pt4, pt5;
 
-            pt1 = new Point(lower.X + space, lower.Y);
-            if (lowerN.Top - space <= upper.Y && upper.Y <= lowerN.Bottom + space)
+            pt1 = new Point(right.X + space, right.Y);
+            if (rightN.Top - space <= left.Y && left.Y <= rightN.Bottom + space)
             {
-                fore = (lowerN.Right + upperN.Left) / 2;
-                if (lower.Y < upper.Y)
+                mid = (rightN.Right + leftN.Left) / 2;
+                if (right.Y < left.Y)
                 {
-                    pt2 = new Point(lower.X + space, lowerN.Bottom + space);
-                    pt3 = new Point(fore, lowerN.Bottom + space);
+                    pt2 = new Point(right.X + space, rightN.Bottom + space);
+                    pt3 = new Point(mid, rightN.Bottom + space);
                 }
                 else
                 {
-                    pt2 = new Point(lower.X + space, lowerN.Top - space);
-                    pt3 = new Point(fore, lowerN.Top - space);
+                    pt2 = new Point(right.X + space, rightN.Top - space);
+                    pt3 = new Point(mid, rightN.Top - space);
                 }
-                pt4 = new Point(fore, upper.Y);
+                pt4 = new Point(mid, left.Y);
 
-                g.DrawLine(pen, lower, pt1);
+                g.DrawLine(pen, right, pt1);
                 g.DrawLine(pen, pt1, pt2);
                 g.DrawLine(pen, pt2, pt3);
                 g.DrawLine(pen, pt3, pt4);
-                g.DrawLine(pen, pt4, upper);
+                g.DrawLine(pen, pt4, left);
             }
             else
             {
-                pt2 = new Point(lower.X + space, upper.Y);
+                pt2 = new Point(right.X + space, left.Y);
 
-                g.DrawLine(pen, lower, pt1);
+                g.DrawLine(pen, right, pt1);
                 g.DrawLine(pen, pt1, pt2);
-                g.DrawLine(pen, pt2, upper);
+                g.DrawLine(pen, pt2, left);
             }
         }
 
 
-        #region refred
+        #region 当たり判定と中心点
 
         public override float distFromPoint(Point point)
         {
@@ -1385,10 +1385,10 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
         {
             float[] dist = new float[5] { 1000, 1000, 1000, 1000, 1000 };
             int space = this.getSpace();
-            int fore;
+            int mid;
             Point upper, lower;
             Node upperN, lowerN;
-            Point v1, v2, v3, v4, v5;
+            Point pt1, pt2, pt3, pt4, pt5;
             int i, j;
 
             if (this.ConnectFromPoint.Y < this.ConnectToPoint.Y)
@@ -1406,27 +1406,27 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
                 lowerN = this.From;
             }
 
-            v1 = new Point(upper.X, upper.Y - space);
+            pt1 = new Point(upper.X, upper.Y - space);
             if (lowerN.Left - space <= upper.X && upper.X <= lowerN.Right + space)
             {
-                fore = (upperN.Bottom + lowerN.Top) / 2;
+                mid = (upperN.Bottom + lowerN.Top) / 2;
                 if (lower.X > upper.X)
                 {
-                    v2 = new Point(upperN.Right + space, upper.Y - space);
-                    v3 = new Point(upperN.Right + space, fore);
+                    pt2 = new Point(upperN.Right + space, upper.Y - space);
+                    pt3 = new Point(upperN.Right + space, mid);
                 }
                 else
                 {
-                    v2 = new Point(upperN.Left - space, upper.Y - space);
-                    v3 = new Point(upperN.Left - space, fore);
+                    pt2 = new Point(upperN.Left - space, upper.Y - space);
+                    pt3 = new Point(upperN.Left - space, mid);
                 }
-                v4 = new Point(lower.X, fore);
+                pt4 = new Point(lower.X, mid);
 
-                dist[0] = ClassConnector.distFromPointToLine(upper, v1, pt);
-                dist[1] = ClassConnector.distFromPointToLine(v1, v2, pt);
-                dist[2] = ClassConnector.distFromPointToLine(v2, v3, pt);
-                dist[3] = ClassConnector.distFromPointToLine(v3, v4, pt);
-                dist[4] = ClassConnector.distFromPointToLine(v4, lower, pt);
+                dist[0] = ClassConnector.distFromPointToLine(upper, pt1, pt);
+                dist[1] = ClassConnector.distFromPointToLine(pt1, pt2, pt);
+                dist[2] = ClassConnector.distFromPointToLine(pt2, pt3, pt);
+                dist[3] = ClassConnector.distFromPointToLine(pt3, pt4, pt);
+                dist[4] = ClassConnector.distFromPointToLine(pt4, lower, pt);
                 for (i = 0; i < 5; i++)
                 {
                     dist[0] = Math.Min(dist[i], dist[0]);
@@ -1435,11 +1435,11 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             }
             else
             {
-                v2 = new Point(lower.X, v1.Y);
+                pt2 = new Point(lower.X, pt1.Y);
 
-                dist[0] = ClassConnector.distFromPointToLine(upper, v1, pt);
-                dist[1] = ClassConnector.distFromPointToLine(v1, v2, pt);
-                dist[2] = ClassConnector.distFromPointToLine(v2, lower, pt);
+                dist[0] = ClassConnector.distFromPointToLine(upper, pt1, pt);
+                dist[1] = ClassConnector.distFromPointToLine(pt1, pt2, pt);
+                dist[2] = ClassConnector.distFromPointToLine(pt2, lower, pt);
                 for (j = 0; j < 3; j++)
                 {
                     dist[0] = Math.Min(dist[j], dist[0]);
@@ -1452,7 +1452,7 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
         private float distTopToLeft(Point pt)
         {
             int space = this.getSpace();
-            int fore;
+            int mid;
             Point right, left;
             Node rightN, leftN;
             if (this.ConnectFromSide == ConnectionSide.LEFT)
@@ -1485,13 +1485,13 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             else if (left.X < right.X && left.Y < right.Y &&
                 leftN.Right < right.X)
             {
-                fore = (leftN.Right + rightN.Left) / 2;
-                pt2 = new Point(fore, left.Y - space);
-                pt3 = new Point(fore, right.Y);
+                mid = (leftN.Right + rightN.Left) / 2;
+                pt2 = new Point(mid, left.Y - space);
+                pt3 = new Point(mid, right.Y);
             }
             else
             {
-                fore = (leftN.Top + rightN.Bottom) / 2;
+                mid = (leftN.Top + rightN.Bottom) / 2;
 
                 //描画と同じ分岐で座標を決める
                 if (right.X > leftN.Left)
@@ -1502,7 +1502,7 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
                     }
                     else
                     {
-                        pt1 = new Point(pt1.X, fore);
+                        pt1 = new Point(pt1.X, mid);
                         pt2 = new Point(right.X - space, pt1.Y);
                     }
                 }
@@ -1510,7 +1510,7 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
                 {
                     if (leftN.Top > rightN.Bottom)
                     {
-                        pt1 = new Point(left.X, fore);
+                        pt1 = new Point(left.X, mid);
                     }
                     else if (left.Y >= rightN.Top && left.Y <= rightN.Bottom)
                     {
@@ -1539,8 +1539,8 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
         {
             float[] dist = new float[5] { 1000, 1000, 1000, 1000, 1000 };
             int space = this.getSpace();
-            int fore = 0;
-            int dist2 = 0;
+            int mid = 0;
+            int gap = 0;
             Point up, down, right, left, pt5;
             Node upN, downN;
             if (this.ConnectFromSide == ConnectionSide.BOTTOM)
@@ -1566,9 +1566,9 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             pt1 = new Point(down.X, down.Y - space);
             if (down.Y > up.Y)//真下から伸びてくる時
             {
-                fore = (downN.Top + upN.Bottom) / 2;
-                pt1 = new Point(pt1.X, fore);
-                pt2 = new Point(up.X, fore);
+                mid = (downN.Top + upN.Bottom) / 2;
+                pt1 = new Point(pt1.X, mid);
+                pt2 = new Point(up.X, mid);
 
                 dist[0] = ClassConnector.distFromPointToLine(down, pt1, pt);
                 dist[1] = ClassConnector.distFromPointToLine(pt1, pt2, pt);
@@ -1581,12 +1581,12 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             }
             else if (down.X > up.X)//斜め上から伸びてくる時
             {
-                fore = (downN.Left + upN.Right) / 2;
-                dist2 = fore - upN.Right;
-                if (dist2 >= space)
+                mid = (downN.Left + upN.Right) / 2;
+                gap = mid - upN.Right;
+                if (gap >= space)
                 {
-                    pt2 = new Point(fore, down.Y - space);
-                    pt3 = new Point(fore, up.Y + space);
+                    pt2 = new Point(mid, down.Y - space);
+                    pt3 = new Point(mid, up.Y + space);
                 }
                 else
                 {
@@ -1598,12 +1598,12 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             }
             else
             {
-                fore = (downN.Right + upN.Left) / 2;
-                dist2 = upN.Left - fore;
-                if (dist2 >= space)
+                mid = (downN.Right + upN.Left) / 2;
+                gap = upN.Left - mid;
+                if (gap >= space)
                 {
-                    pt2 = new Point(fore, down.Y - space);
-                    pt3 = new Point(fore, up.Y + space);
+                    pt2 = new Point(mid, down.Y - space);
+                    pt3 = new Point(mid, up.Y + space);
                 }
                 else
                 {
@@ -1630,8 +1630,8 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
         {
             float[] dist = new float[5] { 1000, 1000, 1000, 1000, 1000 };
             int space = this.getSpace();
-            int fore = 0;
-            int dist2 = 0;
+            int mid = 0;
+            int gap = 0;
             Point left, right, bottom;
             Node leftN, rightN;
             if (this.ConnectFromSide == ConnectionSide.RIGHT)
@@ -1668,9 +1668,9 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             }
             else if (left.X < right.X && left.Y > right.Y && rightN.Left > left.X)
             {
-                fore = (rightN.Right + leftN.Left) / 2;
-                pt2 = new Point(fore, right.Y - space);
-                pt3 = new Point(fore, left.Y);
+                mid = (rightN.Right + leftN.Left) / 2;
+                pt2 = new Point(mid, right.Y - space);
+                pt3 = new Point(mid, left.Y);
             }
             else
             {
@@ -1681,12 +1681,12 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
                 }
                 else
                 {
-                    fore = (leftN.Bottom + rightN.Top) / 2;
-                    dist2 = rightN.Top - leftN.Bottom;
-                    if (dist2 >= space)//真ん中に十分なスペースがある場合はそこを通過
+                    mid = (leftN.Bottom + rightN.Top) / 2;
+                    gap = rightN.Top - leftN.Bottom;
+                    if (gap >= space)//真ん中に十分なスペースがある場合はそこを通過
                     {
-                        pt1 = new Point(pt1.X, fore);
-                        pt2 = new Point(left.X + space, fore);
+                        pt1 = new Point(pt1.X, mid);
+                        pt2 = new Point(left.X + space, mid);
                     }
                     else//真ん中が足りない場合は右ノードを迂回する。
                     {
@@ -1714,7 +1714,7 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
         {
             float[] dist = new float[5] { 1000, 1000, 1000, 1000, 1000 };
             int space = this.getSpace();
-            int fore;
+            int mid;
             Point first, second;
             Node firstN, secondN;
             Point pt1, pt2, pt3, pt4, pt5;
@@ -1737,18 +1737,18 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             pt1 = new Point(first.X - space, first.Y);
             if (firstN.Top - space <= second.Y && second.Y <= firstN.Bottom + space)
             {
-                fore = (firstN.Right + secondN.Left) / 2;
+                mid = (firstN.Right + secondN.Left) / 2;
                 if (first.Y < second.Y)
                 {
                     pt2 = new Point(first.X - space, firstN.Bottom + space);
-                    pt3 = new Point(fore, firstN.Bottom + space);
+                    pt3 = new Point(mid, firstN.Bottom + space);
                 }
                 else
                 {
                     pt2 = new Point(first.X - space, firstN.Top - space);
-                    pt3 = new Point(fore, firstN.Top - space);
+                    pt3 = new Point(mid, firstN.Top - space);
                 }
-                pt4 = new Point(fore, second.Y);
+                pt4 = new Point(mid, second.Y);
 
                 dist[0] = ClassConnector.distFromPointToLine(first, pt1, pt);
                 dist[1] = ClassConnector.distFromPointToLine(pt1, pt2, pt);
@@ -1780,7 +1780,7 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
         {
             float[] dist = new float[4];
             int space = this.getSpace();
-            int fore;
+            int mid;
             Point up, left;
             Node upN, leftN;
             if (this.ConnectFromSide == ConnectionSide.BOTTOM)
@@ -1807,10 +1807,10 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             {
                 if (left.X > upN.Left - space)
                 {
-                    fore = (leftN.Bottom + upN.Top) / 2;
+                    mid = (leftN.Bottom + upN.Top) / 2;
                     pt1 = new Point(up.X - space, up.Y);
-                    pt2 = new Point(up.X - space, fore);
-                    pt3 = new Point(left.X, fore);
+                    pt2 = new Point(up.X - space, mid);
+                    pt3 = new Point(left.X, mid);
                 }
                 else
                 {
@@ -1820,11 +1820,11 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             }
             else
             {
-                fore = (upN.Left + leftN.Right) / 2;
+                mid = (upN.Left + leftN.Right) / 2;
                 if (leftN.Right <= upN.Left)
                 {
-                    pt1 = new Point(fore, up.Y);
-                    pt2 = new Point(fore, left.Y + space);
+                    pt1 = new Point(mid, up.Y);
+                    pt2 = new Point(mid, left.Y + space);
                     pt3 = new Point(left.X, pt2.Y);
 
                     dist[0] = ClassConnector.distFromPointToLine(up, pt1, pt);
@@ -1874,8 +1874,8 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
         {
             float[] dist = new float[5] { 1000, 1000, 1000, 1000, 1000 };
             int space = this.getSpace();
-            int fore;
-            int dist2 = 0;
+            int mid;
+            int gap = 0;
             Point left, right;
             Node leftN, rightN;
             if (this.ConnectFromSide == ConnectionSide.LEFT)
@@ -1900,8 +1900,8 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
 
             if (left.X > right.X)//右から出て行く
             {
-                fore = (rightN.Right + leftN.Left) / 2;
-                pt1 = new Point(fore, right.Y);
+                mid = (rightN.Right + leftN.Left) / 2;
+                pt1 = new Point(mid, right.Y);
                 pt2 = new Point(pt1.X, left.Y);
 
                 dist[0] = ClassConnector.distFromPointToLine(right, pt1, pt);
@@ -1918,11 +1918,11 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
                 pt1 = new Point(right.X + space, right.Y);
                 if (left.Y < right.Y)
                 {
-                    fore = (leftN.Bottom + rightN.Top) / 2;
-                    dist2 = fore - leftN.Bottom;     //真ん中が十分かどうか判定
-                    if (dist2 >= space)
+                    mid = (leftN.Bottom + rightN.Top) / 2;
+                    gap = mid - leftN.Bottom;     //真ん中が十分かどうか判定
+                    if (gap >= space)
                     {
-                        pt2 = new Point(pt1.X, fore);
+                        pt2 = new Point(pt1.X, mid);
                         pt3 = new Point(left.X - space, pt2.Y);
                     }
                     else
@@ -1940,11 +1940,11 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
                 }
                 else
                 {
-                    fore = (leftN.Top + rightN.Bottom) / 2;
-                    dist2 = fore - rightN.Bottom;    //真ん中が十分かどうかを判定
-                    if (dist2 >= space)
+                    mid = (leftN.Top + rightN.Bottom) / 2;
+                    gap = mid - rightN.Bottom;    //真ん中が十分かどうかを判定
+                    if (gap >= space)
                     {
-                        pt2 = new Point(pt1.X, fore);
+                        pt2 = new Point(pt1.X, mid);
                         pt3 = new Point(leftN.Left - space, pt2.Y);
                     }
                     else
@@ -1979,7 +1979,7 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
         {
             float[] dist = new float[5] { 1000, 1000, 1000, 1000, 1000 };
             int space = this.getSpace();
-            int fore;
+            int mid;
             Point upper, lower;
             Node upperN, lowerN;
             Point pt1, pt2, pt3, pt4, pt5;
@@ -2003,18 +2003,18 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             pt1 = new Point(lower.X, lower.Y + space);
             if (lowerN.Left - space <= upper.X && upper.X <= lowerN.Right + space)
             {
-                fore = (upperN.Bottom + lowerN.Top) / 2;
+                mid = (upperN.Bottom + lowerN.Top) / 2;
                 if (lower.X < upper.X)
                 {
                     pt2 = new Point(lowerN.Right + space, lower.Y + space);
-                    pt3 = new Point(lowerN.Right + space, fore);
+                    pt3 = new Point(lowerN.Right + space, mid);
                 }
                 else
                 {
                     pt2 = new Point(lowerN.Left - space, lower.Y + space);
-                    pt3 = new Point(lowerN.Left - space, fore);
+                    pt3 = new Point(lowerN.Left - space, mid);
                 }
-                pt4 = new Point(upper.X, fore);
+                pt4 = new Point(upper.X, mid);
 
                 dist[0] = ClassConnector.distFromPointToLine(lower, pt1, pt);
                 dist[1] = ClassConnector.distFromPointToLine(pt1, pt2, pt);
@@ -2046,8 +2046,8 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
         {
             float[] dist = new float[5] { 1000, 1000, 1000, 1000, 1000 };
             int space = this.getSpace();
-            int fore = 0;
-            int dist2 = 0;
+            int mid = 0;
+            int gap = 0;
             Point down, right;
             Node downN, rightN;
             if (this.ConnectFromSide == ConnectionSide.BOTTOM)
@@ -2084,9 +2084,9 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             }
             else if (right.X < down.X && right.Y < down.Y && downN.Left > rightN.Right)
             {
-                fore = (downN.Left + rightN.Right) / 2;
-                pt2 = new Point(fore, down.Y + space);
-                pt3 = new Point(fore, right.Y);
+                mid = (downN.Left + rightN.Right) / 2;
+                pt2 = new Point(mid, down.Y + space);
+                pt3 = new Point(mid, right.Y);
             }
             else
             {
@@ -2097,12 +2097,12 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
                 }
                 else
                 {
-                    fore = (rightN.Top + downN.Bottom) / 2;
-                    dist2 = rightN.Top - downN.Bottom;       //真ん中が十分かどうかを判定
-                    if (dist2 >= space)//真ん中が十分がどうか
+                    mid = (rightN.Top + downN.Bottom) / 2;
+                    gap = rightN.Top - downN.Bottom;       //真ん中が十分かどうかを判定
+                    if (gap >= space)//真ん中が十分がどうか
                     {
-                        pt1 = new Point(pt1.X, fore);
-                        pt2 = new Point(right.X + space, fore);
+                        pt1 = new Point(pt1.X, mid);
+                        pt2 = new Point(right.X + space, mid);
                     }
                     else//真ん中が足りないので迂回する。
                     {
@@ -2130,49 +2130,49 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
         {
             float[] dist = new float[5] { 1000, 1000, 1000, 1000, 1000 };
             int space = this.getSpace();
-            int fore;
-            Point upper, lower;
-            Node upperN, lowerN;
+            int mid;
+            Point left, right;
+            Node leftN, rightN;
             Point pt1, pt2, pt3, pt4, pt5;
             int i, j;
 
             if (this.ConnectFromPoint.X < this.ConnectToPoint.X)
             {
-                upper = this.ConnectFromPoint;
-                lower = this.ConnectToPoint;
-                upperN = this.From;
-                lowerN = this.To;
+                left = this.ConnectFromPoint;
+                right = this.ConnectToPoint;
+                leftN = this.From;
+                rightN = this.To;
             }
             else
             {
-                upper = this.ConnectToPoint;
-                lower = this.ConnectFromPoint;
-                upperN = this.To;
-                lowerN = this.From;
+                left = this.ConnectToPoint;
+                right = this.ConnectFromPoint;
+                leftN = this.To;
+                rightN = this.From;
             }
 
 
-            pt1 = new Point(lower.X + space, lower.Y);
-            if (lowerN.Top - space <= upper.Y && upper.Y <= lowerN.Bottom + space)
+            pt1 = new Point(right.X + space, right.Y);
+            if (rightN.Top - space <= left.Y && left.Y <= rightN.Bottom + space)
             {
-                fore = (lowerN.Right + upperN.Left) / 2;
-                if (lower.Y < upper.Y)
+                mid = (rightN.Right + leftN.Left) / 2;
+                if (right.Y < left.Y)
                 {
-                    pt2 = new Point(lower.X + space, lowerN.Bottom + space);
-                    pt3 = new Point(fore, lowerN.Bottom + space);
+                    pt2 = new Point(right.X + space, rightN.Bottom + space);
+                    pt3 = new Point(mid, rightN.Bottom + space);
                 }
                 else
                 {
-                    pt2 = new Point(lower.X + space, lowerN.Top - space);
-                    pt3 = new Point(fore, lowerN.Top - space);
+                    pt2 = new Point(right.X + space, rightN.Top - space);
+                    pt3 = new Point(mid, rightN.Top - space);
                 }
-                pt4 = new Point(fore, upper.Y);
+                pt4 = new Point(mid, left.Y);
 
-                dist[0] = ClassConnector.distFromPointToLine(lower, pt1, pt);
+                dist[0] = ClassConnector.distFromPointToLine(right, pt1, pt);
                 dist[1] = ClassConnector.distFromPointToLine(pt1, pt2, pt);
                 dist[2] = ClassConnector.distFromPointToLine(pt2, pt3, pt);
                 dist[3] = ClassConnector.distFromPointToLine(pt3, pt4, pt);
-                dist[4] = ClassConnector.distFromPointToLine(pt4, upper, pt);
+                dist[4] = ClassConnector.distFromPointToLine(pt4, left, pt);
                 for (i = 0; i < 5; i++)
                 {
                     dist[0] = Math.Min(dist[i], dist[0]);
@@ -2181,11 +2181,11 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             }
             else
             {
-                pt2 = new Point(lower.X + space, upper.Y);
+                pt2 = new Point(right.X + space, left.Y);
 
-                dist[0] = ClassConnector.distFromPointToLine(lower, pt1, pt);
+                dist[0] = ClassConnector.distFromPointToLine(right, pt1, pt);
                 dist[1] = ClassConnector.distFromPointToLine(pt1, pt2, pt);
-                dist[2] = ClassConnector.distFromPointToLine(pt2, upper, pt);
+                dist[2] = ClassConnector.distFromPointToLine(pt2, left, pt);
                 for (j = 0; j < 3; j++)
                 {
                     dist[0] = Math.Min(dist[j], dist[0]);
@@ -2258,7 +2258,7 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
         private Point centerTopToTop()
         {
             int space = this.getSpace();
-            int fore;
+            int mid;
             Point upper, lower;
             Node upperN, lowerN;
             Point pt1, pt2, pt3, pt4, pt5;
@@ -2281,18 +2281,18 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             pt1 = new Point(upper.X, upper.Y - space);
             if (lowerN.Left - space <= upper.X && upper.X <= lowerN.Right + space)
             {
-                fore = (upperN.Bottom + lowerN.Top) / 2;
+                mid = (upperN.Bottom + lowerN.Top) / 2;
                 if (lower.X > upper.X)
                 {
                     pt2 = new Point(upperN.Right + space, upper.Y - space);
-                    pt3 = new Point(upperN.Right + space, fore);
+                    pt3 = new Point(upperN.Right + space, mid);
                 }
                 else
                 {
                     pt2 = new Point(upperN.Left - space, upper.Y - space);
-                    pt3 = new Point(upperN.Left - space, fore);
+                    pt3 = new Point(upperN.Left - space, mid);
                 }
-                pt4 = new Point(lower.X, fore);
+                pt4 = new Point(lower.X, mid);
 
                 this.setDirection(pt2, pt3);
                 return new Point((pt2.X + pt3.X) / 2, (pt2.Y + pt3.Y) / 2);
@@ -2310,7 +2310,7 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
         private Point centerTopToLeft()
         {
             int space = this.getSpace();
-            int fore;
+            int mid;
             Point right, left, top;
             Node rightN, leftN;
             if (this.ConnectFromSide == ConnectionSide.LEFT)
@@ -2344,8 +2344,8 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             else if (left.X < right.X && left.Y < right.Y &&
                 leftN.Right < right.X)
             {
-                fore = (leftN.Right + rightN.Left) / 2;
-                pt2 = new Point(fore, left.Y - space);
+                mid = (leftN.Right + rightN.Left) / 2;
+                pt2 = new Point(mid, left.Y - space);
             }
             else
             {
@@ -2365,7 +2365,7 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
         private Point centerTopToRight()
         {
             int space = this.getSpace();
-            int fore = 0;
+            int mid = 0;
             int dist = 0;
             Point left, right, bottom;
             Node leftN, rightN;
@@ -2399,9 +2399,9 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             }
             else if (left.X < right.X && left.Y > right.Y && rightN.Left > left.X)
             {
-                fore = (rightN.Right + leftN.Left) / 2;
-                pt2 = new Point(fore, right.Y - space);
-                pt3 = new Point(fore, left.Y);
+                mid = (rightN.Right + leftN.Left) / 2;
+                pt2 = new Point(mid, right.Y - space);
+                pt3 = new Point(mid, left.Y);
             }
             else
             {
@@ -2412,12 +2412,12 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
                 }
                 else
                 {
-                    fore = (leftN.Bottom + rightN.Top) / 2;
+                    mid = (leftN.Bottom + rightN.Top) / 2;
                     dist = rightN.Top - leftN.Bottom;
                     if (dist >= space)//真ん中に十分なスペースがある場合はそこを通過
                     {
-                        pt1 = new Point(pt1.X, fore);
-                        pt2 = new Point(left.X + space, fore);
+                        pt1 = new Point(pt1.X, mid);
+                        pt2 = new Point(left.X + space, mid);
                     }
                     else//真ん中が足りない場合は上ノードを迂回する。
                     {
@@ -2437,7 +2437,7 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
         private Point centerTopToBottom()
         {
             int space = this.getSpace();
-            int fore = 0;
+            int mid = 0;
             int dist = 0;
             Point up, down, right, left, pt5;
             Node upN, downN;
@@ -2464,20 +2464,20 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             pt1 = new Point(down.X, down.Y - space);
             if (down.Y > up.Y)//真下から伸びてくる時
             {
-                fore = (downN.Top + upN.Bottom) / 2;
-                pt1 = new Point(pt1.X, fore);
-                pt2 = new Point(up.X, fore);
+                mid = (downN.Top + upN.Bottom) / 2;
+                pt1 = new Point(pt1.X, mid);
+                pt2 = new Point(up.X, mid);
                 this.setDirection(pt1, pt2);
                 return new Point((pt1.X + pt2.X) / 2, (pt1.Y + pt2.Y) / 2);
             }
             else if (down.X > up.X)//斜め上から伸びてくる時
             {
-                fore = (downN.Left + upN.Right) / 2;
-                dist = fore - upN.Right;
+                mid = (downN.Left + upN.Right) / 2;
+                dist = mid - upN.Right;
                 if (dist >= space)
                 {
-                    pt2 = new Point(fore, down.Y - space);
-                    pt3 = new Point(fore, up.Y + space);
+                    pt2 = new Point(mid, down.Y - space);
+                    pt3 = new Point(mid, up.Y + space);
                 }
                 else
                 {
@@ -2487,12 +2487,12 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             }
             else
             {
-                fore = (downN.Right + upN.Left) / 2;
-                dist = upN.Left - fore;
+                mid = (downN.Right + upN.Left) / 2;
+                dist = upN.Left - mid;
                 if (dist >= space)
                 {
-                    pt2 = new Point(fore, down.Y - space);
-                    pt3 = new Point(fore, up.Y + space);
+                    pt2 = new Point(mid, down.Y - space);
+                    pt3 = new Point(mid, up.Y + space);
                 }
                 else
                 {
@@ -2507,7 +2507,7 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
         private Point centerLeftToLeft()
         {
             int space = this.getSpace();
-            int fore;
+            int mid;
             Point first, second;
             Node firstN, secondN;
             Point pt1, pt2, pt3, pt4, pt5;
@@ -2530,16 +2530,16 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             pt1 = new Point(first.X - space, first.Y);
             if (firstN.Top - space <= second.Y && second.Y <= firstN.Bottom + space)
             {
-                fore = (firstN.Right + secondN.Left) / 2;
+                mid = (firstN.Right + secondN.Left) / 2;
                 if (first.Y < second.Y)
                 {
                     pt2 = new Point(first.X - space, firstN.Bottom + space);
-                    pt3 = new Point(fore, firstN.Bottom + space);
+                    pt3 = new Point(mid, firstN.Bottom + space);
                 }
                 else
                 {
                     pt2 = new Point(first.X - space, firstN.Top - space);
-                    pt3 = new Point(fore, firstN.Top - space);
+                    pt3 = new Point(mid, firstN.Top - space);
                 }
                 this.setDirection(pt2, pt3);
                 return new Point((pt2.X + pt3.X) / 2, (pt2.Y + pt3.Y) / 2);
@@ -2555,7 +2555,7 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
         private Point centerLeftToBottom()
         {
             int space = this.getSpace();
-            int fore;
+            int mid;
             Point up, left;
             Node upN, leftN;
             if (this.ConnectFromSide == ConnectionSide.BOTTOM)
@@ -2582,9 +2582,9 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             {
                 if (left.X > upN.Left - space)
                 {
-                    fore = (leftN.Bottom + upN.Top) / 2;
+                    mid = (leftN.Bottom + upN.Top) / 2;
                     pt1 = new Point(up.X - space, up.Y);
-                    pt2 = new Point(up.X - space, fore);
+                    pt2 = new Point(up.X - space, mid);
                 }
                 else
                 {
@@ -2596,11 +2596,11 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             }
             else
             {
-                fore = (upN.Left + leftN.Right) / 2;
+                mid = (upN.Left + leftN.Right) / 2;
                 if (leftN.Right <= upN.Left)
                 {
-                    pt1 = new Point(fore, up.Y);
-                    pt2 = new Point(fore, left.Y + space);
+                    pt1 = new Point(mid, up.Y);
+                    pt2 = new Point(mid, left.Y + space);
                     this.setDirection(pt1, pt2);
                     return new Point((pt1.X + pt2.X) / 2, (pt1.Y + pt2.Y) / 2);
                 }
@@ -2631,7 +2631,7 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
         private Point centerLeftToRight()
         {
             int space = this.getSpace();
-            int fore;
+            int mid;
             int dist = 0;
             Point left, right;
             Node leftN, rightN;
@@ -2657,8 +2657,8 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
 
             if (left.X > right.X)//右から出て行く
             {
-                fore = (rightN.Right + leftN.Left) / 2;
-                pt1 = new Point(fore, right.Y);
+                mid = (rightN.Right + leftN.Left) / 2;
+                pt1 = new Point(mid, right.Y);
                 pt2 = new Point(pt1.X, left.Y);
 
                 this.setDirection(pt1, pt2);
@@ -2669,11 +2669,11 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
                 pt1 = new Point(right.X + space, right.Y);
                 if (left.Y < right.Y)
                 {
-                    fore = (leftN.Bottom + rightN.Top) / 2;
-                    dist = fore - leftN.Bottom;     //真ん中が十分かどうか判定
+                    mid = (leftN.Bottom + rightN.Top) / 2;
+                    dist = mid - leftN.Bottom;     //真ん中が十分かどうか判定
                     if (dist >= space)
                     {
-                        pt2 = new Point(pt1.X, fore);
+                        pt2 = new Point(pt1.X, mid);
                         pt3 = new Point(left.X - space, pt2.Y);
                     }
                     else
@@ -2691,11 +2691,11 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
                 }
                 else
                 {
-                    fore = (leftN.Top + rightN.Bottom) / 2;
-                    dist = fore - rightN.Bottom;    //真ん中が十分かどうかを判定
+                    mid = (leftN.Top + rightN.Bottom) / 2;
+                    dist = mid - rightN.Bottom;    //真ん中が十分かどうかを判定
                     if (dist >= space)
                     {
-                        pt2 = new Point(pt1.X, fore);
+                        pt2 = new Point(pt1.X, mid);
                         pt3 = new Point(leftN.Left - space, pt2.Y);
                     }
                     else
@@ -2720,7 +2720,7 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
         private Point centerBottomToRight()
         {
             int space = this.getSpace();
-            int fore = 0;
+            int mid = 0;
             int dist = 0;
             Point down, right;
             Node downN, rightN;
@@ -2753,9 +2753,9 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             }
             else if (right.X < down.X && right.Y < down.Y && downN.Left > rightN.Right)
             {
-                fore = (downN.Left + rightN.Right) / 2;
-                pt2 = new Point(fore, down.Y + space);
-                pt3 = new Point(fore, right.Y);
+                mid = (downN.Left + rightN.Right) / 2;
+                pt2 = new Point(mid, down.Y + space);
+                pt3 = new Point(mid, right.Y);
             }
             else
             {
@@ -2766,12 +2766,12 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
                 }
                 else
                 {
-                    fore = (rightN.Top + downN.Bottom) / 2;
+                    mid = (rightN.Top + downN.Bottom) / 2;
                     dist = rightN.Top - downN.Bottom;       //真ん中が十分かどうかを判定
                     if (dist >= space)//真ん中が十分がどうか
                     {
-                        pt1 = new Point(pt1.X, fore);
-                        pt2 = new Point(right.X + space, fore);
+                        pt1 = new Point(pt1.X, mid);
+                        pt2 = new Point(right.X + space, mid);
                     }
                     else//真ん中が足りないので迂回する。
                     {
@@ -2792,7 +2792,7 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
         private Point centerBottomToBottom()
         {
             int space = this.getSpace();
-            int fore;
+            int mid;
             Point upper, lower;
             Node upperN, lowerN;
             Point pt1, pt2, pt3, pt4, pt5;
@@ -2815,16 +2815,16 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             pt1 = new Point(lower.X, lower.Y + space);
             if (lowerN.Left - space <= upper.X && upper.X <= lowerN.Right + space)
             {
-                fore = (upperN.Bottom + lowerN.Top) / 2;
+                mid = (upperN.Bottom + lowerN.Top) / 2;
                 if (lower.X < upper.X)
                 {
                     pt2 = new Point(lowerN.Right + space, lower.Y + space);
-                    pt3 = new Point(lowerN.Right + space, fore);
+                    pt3 = new Point(lowerN.Right + space, mid);
                 }
                 else
                 {
                     pt2 = new Point(lowerN.Left - space, lower.Y + space);
-                    pt3 = new Point(lowerN.Left - space, fore);
+                    pt3 = new Point(lowerN.Left - space, mid);
                 }
                 this.setDirection(pt2, pt3);
                 return new Point((pt2.X + pt3.X) / 2, (pt2.Y + pt3.Y) / 2);
@@ -2842,47 +2842,47 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
         private Point centerRightToRight()
         {
             int space = this.getSpace();
-            int fore;
-            Point upper, lower;
-            Node upperN, lowerN;
+            int mid;
+            Point left, right;
+            Node leftN, rightN;
             Point pt1, pt2, pt3, pt4, pt5;
 
             if (this.ConnectFromPoint.X < this.ConnectToPoint.X)
             {
-                upper = this.ConnectFromPoint;
-                lower = this.ConnectToPoint;
-                upperN = this.From;
-                lowerN = this.To;
+                left = this.ConnectFromPoint;
+                right = this.ConnectToPoint;
+                leftN = this.From;
+                rightN = this.To;
             }
             else
             {
-                upper = this.ConnectToPoint;
-                lower = this.ConnectFromPoint;
-                upperN = this.To;
-                lowerN = this.From;
+                left = this.ConnectToPoint;
+                right = this.ConnectFromPoint;
+                leftN = this.To;
+                rightN = this.From;
             }
 
-            pt1 = new Point(lower.X + space, lower.Y);
-            if (lowerN.Top - space <= upper.Y && upper.Y <= lowerN.Bottom + space)
+            pt1 = new Point(right.X + space, right.Y);
+            if (rightN.Top - space <= left.Y && left.Y <= rightN.Bottom + space)
             {
-                fore = (lowerN.Right + upperN.Left) / 2;
-                if (lower.Y < upper.Y)
+                mid = (rightN.Right + leftN.Left) / 2;
+                if (right.Y < left.Y)
                 {
-                    pt2 = new Point(lower.X + space, lowerN.Bottom + space);
-                    pt3 = new Point(fore, lowerN.Bottom + space);
+                    pt2 = new Point(right.X + space, rightN.Bottom + space);
+                    pt3 = new Point(mid, rightN.Bottom + space);
                 }
                 else
                 {
-                    pt2 = new Point(lower.X + space, lowerN.Top - space);
-                    pt3 = new Point(fore, lowerN.Top - space);
+                    pt2 = new Point(right.X + space, rightN.Top - space);
+                    pt3 = new Point(mid, rightN.Top - space);
                 }
-                pt4 = new Point(fore, upper.Y);
+                pt4 = new Point(mid, left.Y);
                 this.setDirection(pt2, pt3);
                 return new Point((pt2.X + pt3.X) / 2, (pt2.Y + pt3.Y) / 2);
             }
             else
             {
-                pt2 = new Point(lower.X + space, upper.Y);
+                pt2 = new Point(right.X + space, left.Y);
 
                 this.setDirection(pt1, pt2);
                 return new Point((pt1.X + pt2.X) / 2, (pt1.Y + pt2.Y) / 2);
@@ -2900,7 +2900,7 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
                 return 20;
             }
         }
-        #endregion  //refred
+        #endregion  //当たり判定と中心点
 
         /// <summary>
         /// 二項間に接続点を設定
@@ -3032,7 +3032,7 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
         /// </summary>
         public virtual void initConnectSide()
         {
-            int topSpace, bottomSpace, rightSpace, leftSpace;   //上辺、下辺、左辺、右辺のスペース
+            int topEdge, bottomEdge, rightEdge, leftEdge;   //上辺、下辺、左辺、右辺のスペース
             Point newPoint;                                     //新しく作る座標
 
             if (ConnectFromPoint.Y == From.Top)
@@ -3057,34 +3057,34 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             }
 
             //接続先の座標を判定
-            topSpace = To.Top;          //上辺のY座標
-            bottomSpace = To.Bottom;    //下辺のY座標
-            rightSpace = To.Right;      //右辺のX座標
-            leftSpace = To.Left;        //左辺のX座標
+            topEdge = To.Top;          //上辺のY座標
+            bottomEdge = To.Bottom;    //下辺のY座標
+            rightEdge = To.Right;      //右辺のX座標
+            leftEdge = To.Left;        //左辺のX座標
 
             #region 辺の空間を集約だったら広げる
             if (this.ConnectType == ConnectionType.Aggregation)
             {//集約の場合
-                topSpace -= this.getSpace();     //上辺のY座標
-                bottomSpace += this.getSpace();  //下辺のY座標
-                rightSpace += this.getSpace();   //右辺のX座標
-                leftSpace -= this.getSpace();    //左辺のX座標
+                topEdge -= this.getSpace();     //上辺のY座標
+                bottomEdge += this.getSpace();  //下辺のY座標
+                rightEdge += this.getSpace();   //右辺のX座標
+                leftEdge -= this.getSpace();    //左辺のX座標
             }
             #endregion
 
-            if (ConnectToPoint.Y == topSpace)
+            if (ConnectToPoint.Y == topEdge)
             {
                 this.ConnectToSide = ConnectionSide.TOP;
             }
-            else if (ConnectToPoint.Y == bottomSpace)
+            else if (ConnectToPoint.Y == bottomEdge)
             {
                 this.ConnectToSide = ConnectionSide.BOTTOM;
             }
-            else if (ConnectToPoint.X == leftSpace)
+            else if (ConnectToPoint.X == leftEdge)
             {
                 this.ConnectToSide = ConnectionSide.LEFT;
             }
-            else if (ConnectToPoint.X == rightSpace)
+            else if (ConnectToPoint.X == rightEdge)
             {
                 this.ConnectToSide = ConnectionSide.RIGHT;
             }
@@ -3095,7 +3095,7 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
 
 
             //自分が接続している方向
-            this.fromConnectionRange = (ConnectionRange)((From as ClassNode).getConnectionRange(ConnectFromPoint) + 1);
+            this.fromConnectionRange = (From as ClassNode).getConnectionRange(ConnectFromPoint) + 1;
 
             //相手の接続点の座標
             newPoint = ConnectToPoint;
@@ -3119,7 +3119,7 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
                 }
             }
             //相手がどっちから接続しているか
-            this.toConnectionRange = (ConnectionRange)((To as ClassNode).getConnectionRange(newPoint) + 1);
+            this.toConnectionRange = (To as ClassNode).getConnectionRange(newPoint) + 1;
         }
 
         public void drawConnectorName(Graphics g)
@@ -3129,18 +3129,18 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
                 return;
             }
             StringFormat strFormat;     //フォーマット
-            Point conName;              //コネクタの名前所
+            Point namePoint;              //コネクタの名前所
 
             int cnt = Name.Length + 2;
 
             if (direction == (int)DirectionConst.SIDEWAY)//槍が横になったら
             {
-                conName = new Point(this.Center.X, this.Center.Y);  //名前所を中央に
+                namePoint = new Point(this.Center.X, this.Center.Y);  //名前所を中央に
             }
             else
             {
                 //コネクタの名前所を設定
-                conName = new Point(this.Center.X - cnt * 6, this.Center.Y);
+                namePoint = new Point(this.Center.X - cnt * 6, this.Center.Y);
             }
 
             //フォーマットを作る
@@ -3149,7 +3149,7 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             strFormat.Alignment = StringAlignment.Near;
 
             //描画
-            g.DrawString(this.Name, From.DrawFont, new SolidBrush(From.ForeColor), conName, strFormat);
+            g.DrawString(this.Name, From.DrawFont, new SolidBrush(From.ForeColor), namePoint, strFormat);
         }
 
         public void drawConnectorName(Graphics g,Point nodePt)
@@ -3159,7 +3159,7 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
                 return;
             }
             StringFormat strFormat;     //フォーマット
-            Point conName;              //コネクタの名前所
+            Point namePoint;              //コネクタの名前所
 
             int cnt = Name.Length + 2;
 
@@ -3168,11 +3168,11 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             {
                 if (nodePt.Y > this.Center.Y)
                 {
-                    conName = new Point(this.Center.X, this.Center.Y - 18);  //名前所を中央に
+                    namePoint = new Point(this.Center.X, this.Center.Y - 18);  //名前所を中央に
                 }
                 else
                 {
-                    conName = new Point(this.Center.X, this.Center.Y);  //名前所を中央に
+                    namePoint = new Point(this.Center.X, this.Center.Y);  //名前所を中央に
                 }
             }
             else
@@ -3180,11 +3180,11 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
                 //コネクタの名前所を設定
                 if (nodePt.X > this.Center.X)
                 {
-                    conName = new Point(this.Center.X - cnt * 6, this.Center.Y);
+                    namePoint = new Point(this.Center.X - cnt * 6, this.Center.Y);
                 }
                 else
                 {
-                    conName = new Point(this.Center.X + 18, this.Center.Y);
+                    namePoint = new Point(this.Center.X + 18, this.Center.Y);
                 }
             }
 
@@ -3194,7 +3194,7 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             strFormat.Alignment = StringAlignment.Near;
 
             //描画
-            g.DrawString(this.Name, From.DrawFont, new SolidBrush(From.ForeColor), conName, strFormat);
+            g.DrawString(this.Name, From.DrawFont, new SolidBrush(From.ForeColor), namePoint, strFormat);
         }
     }
 }

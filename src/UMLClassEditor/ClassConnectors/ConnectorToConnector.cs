@@ -194,15 +194,13 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
         }
         public int DistPoint(Point p1, Point p2)
         {
-            int return1 = 0;
             int retx = 0;
             int rety = 0;
             int ret = 0;
             retx = p1.X - p2.X;
             rety = p1.Y - p2.Y;
             ret = (retx * retx) + (rety * rety);
-            return1 = ret;
-            return return1;
+            return ret;
         }
         protected virtual void drawLine(System.Drawing.Graphics g)
         {
@@ -314,29 +312,29 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             drawLine(g);
 
             int space;
-            Point drawpoint;
-            Point fromdrawpoint;
+            Point attrPoint;
+            Point rolePoint;
             switch (ConnectNodeSide)
             {
                 case ConnectionSide.Top:
                     space = FromAttributeList.Length + 2;
-                    drawpoint = new Point(ConnectNodePoint.X - (space * 5), ConnectNodePoint.Y - 18);
-                    fromdrawpoint = new Point(ConnectNodePoint.X + 10, ConnectNodePoint.Y - 18);
+                    attrPoint = new Point(ConnectNodePoint.X - (space * 5), ConnectNodePoint.Y - 18);
+                    rolePoint = new Point(ConnectNodePoint.X + 10, ConnectNodePoint.Y - 18);
                     break;
                 case ConnectionSide.Bottom:
                     space = FromAttributeList.Length + 2;
-                    drawpoint = new Point(ConnectNodePoint.X  - (space * 5), ConnectNodePoint.Y + 5);
-                    fromdrawpoint = new Point(ConnectNodePoint.X + 10, ConnectNodePoint.Y + 5);
+                    attrPoint = new Point(ConnectNodePoint.X  - (space * 5), ConnectNodePoint.Y + 5);
+                    rolePoint = new Point(ConnectNodePoint.X + 10, ConnectNodePoint.Y + 5);
                     break;
                 case ConnectionSide.Left:
                     space = FromAttributeList.Length + 2;
-                    drawpoint = new Point(ConnectNodePoint.X - (space * 5), ConnectNodePoint.Y - 15);
+                    attrPoint = new Point(ConnectNodePoint.X - (space * 5), ConnectNodePoint.Y - 15);
                     space = FromRole.Length + 2;
-                    fromdrawpoint = new Point(ConnectNodePoint.X - (space * 5), ConnectNodePoint.Y + 3);
+                    rolePoint = new Point(ConnectNodePoint.X - (space * 5), ConnectNodePoint.Y + 3);
                     break;
                 case ConnectionSide.Right:
-                    drawpoint = new Point(ConnectNodePoint.X + 8, ConnectNodePoint.Y - 15);
-                    fromdrawpoint = new Point(ConnectNodePoint.X + 8, ConnectNodePoint.Y + 3);
+                    attrPoint = new Point(ConnectNodePoint.X + 8, ConnectNodePoint.Y - 15);
+                    rolePoint = new Point(ConnectNodePoint.X + 8, ConnectNodePoint.Y + 3);
                     break;
                 default:
                     throw new System.InvalidOperationException("接続辺が判定できません。");
@@ -345,19 +343,19 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             StringFormat sf = new StringFormat();
             sf.LineAlignment = StringAlignment.Near;
             sf.Alignment = StringAlignment.Near;
-            string[] linename = FromAttributeList.Split('.');
-            if (linename.Length >= 3)
+            string[] attrArr = FromAttributeList.Split('.');
+            if (attrArr.Length >= 3)
             {
-                g.DrawString(linename[0], ConnectNode.DrawFont, new SolidBrush(ConnectNode.ForeColor), drawpoint, sf);
-                drawpoint.X = drawpoint.X + (int)g.MeasureString(linename[0], ConnectNode.DrawFont).Width;
-                g.DrawString("..", ConnectNode.DrawFont, new SolidBrush(ConnectNode.ForeColor), drawpoint, sf);
-                drawpoint.X = drawpoint.X + (int)g.MeasureString("..", ConnectNode.DrawFont).Width;
-                g.DrawString(linename[2], ConnectNode.DrawFont, new SolidBrush(ConnectNode.ForeColor), drawpoint, sf);
+                g.DrawString(attrArr[0], ConnectNode.DrawFont, new SolidBrush(ConnectNode.ForeColor), attrPoint, sf);
+                attrPoint.X = attrPoint.X + (int)g.MeasureString(attrArr[0], ConnectNode.DrawFont).Width;
+                g.DrawString("..", ConnectNode.DrawFont, new SolidBrush(ConnectNode.ForeColor), attrPoint, sf);
+                attrPoint.X = attrPoint.X + (int)g.MeasureString("..", ConnectNode.DrawFont).Width;
+                g.DrawString(attrArr[2], ConnectNode.DrawFont, new SolidBrush(ConnectNode.ForeColor), attrPoint, sf);
             }
             else
-                g.DrawString(linename[0], ConnectNode.DrawFont, new SolidBrush(ConnectNode.ForeColor), drawpoint, sf);
+                g.DrawString(attrArr[0], ConnectNode.DrawFont, new SolidBrush(ConnectNode.ForeColor), attrPoint, sf);
 
-            g.DrawString(FromRole, ConnectNode.DrawFont, new SolidBrush(ConnectNode.ForeColor), fromdrawpoint, sf);
+            g.DrawString(FromRole, ConnectNode.DrawFont, new SolidBrush(ConnectNode.ForeColor), rolePoint, sf);
         }
         public override float distFromPoint(Point pt)
         {
@@ -380,23 +378,19 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
                     ConnectNodePoint = new Point(ConnectNode.Left, ConnectNode.Top + connectNodeRange);
                     break;
             }
-            if (Connector.Direction == 2)
+            if (Connector.Direction == (int)ClassConnector.DirectionConst.SIDEWAY)
             {
-                //ここから、/////自関連でのNAryの初期表示差団//////
                 if (ConnectNodePoint.Y <= connector.Center.Y)
                     ConnectorPoint = new Point(connector.Center.X, connector.Center.Y - 10);
                 else
                     ConnectorPoint = new Point(connector.Center.X, connector.Center.Y + 10);
-                //////自関連でのNAryの初期表示差団/////ここまで
             }
             else
             {
-                //ここから、/////自関連でのNAryの初期表示差団//////
                 if (ConnectNodePoint.X <= connector.Center.X)
                     ConnectorPoint = new Point(connector.Center.X - 10, connector.Center.Y);
                 else
                     ConnectorPoint = new Point(connector.Center.X + 10, connector.Center.Y);
-                //////自関連でのNAryの初期表示差団/////ここまで
             }
         }
         public void initConnectSide()
