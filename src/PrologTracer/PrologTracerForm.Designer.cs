@@ -26,16 +26,16 @@ namespace ElriBex.PrologTracer
             this.saveAsTextWithOpenedNodesToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.saveAsTextWithAllNodesToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.zoomToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.toolStripMenuItem2 = new System.Windows.Forms.ToolStripMenuItem();
-            this.toolStripMenuItem3 = new System.Windows.Forms.ToolStripMenuItem();
+            this.zoomInToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.zoomOutToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.prolegToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.updateToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.settingsToolStripMenuItem1 = new System.Windows.Forms.ToolStripMenuItem();
             this.editToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.editAllToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.addToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.AddNodetoolStripMenuItem4 = new System.Windows.Forms.ToolStripMenuItem();
-            this.AddNegativeNodetoolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.AddNodeToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.AddNegativeNodeToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.AndNodeToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.AddProtestNodeToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.DeleteNodeToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -162,22 +162,22 @@ namespace ElriBex.PrologTracer
             // zoomToolStripMenuItem
             // 
             this.zoomToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.toolStripMenuItem2,
-            this.toolStripMenuItem3});
+            this.zoomInToolStripMenuItem,
+            this.zoomOutToolStripMenuItem});
             this.zoomToolStripMenuItem.Name = "zoomToolStripMenuItem";
             this.zoomToolStripMenuItem.Text = "ズーム(&Z)";
             // 
-            // toolStripMenuItem2
+            // zoomInToolStripMenuItem
             // 
-            this.toolStripMenuItem2.Name = "toolStripMenuItem2";
-            this.toolStripMenuItem2.Text = "拡大";
-            this.toolStripMenuItem2.Click += new System.EventHandler(this.toolStripMenuItem2_Click);
+            this.zoomInToolStripMenuItem.Name = "zoomInToolStripMenuItem";
+            this.zoomInToolStripMenuItem.Text = "拡大";
+            this.zoomInToolStripMenuItem.Click += new System.EventHandler(this.zoomInToolStripMenuItem_Click);
             // 
-            // toolStripMenuItem3
+            // zoomOutToolStripMenuItem
             // 
-            this.toolStripMenuItem3.Name = "toolStripMenuItem3";
-            this.toolStripMenuItem3.Text = "縮小";
-            this.toolStripMenuItem3.Click += new System.EventHandler(this.toolStripMenuItem3_Click);
+            this.zoomOutToolStripMenuItem.Name = "zoomOutToolStripMenuItem";
+            this.zoomOutToolStripMenuItem.Text = "縮小";
+            this.zoomOutToolStripMenuItem.Click += new System.EventHandler(this.zoomOutToolStripMenuItem_Click);
             // 
             // prolegToolStripMenuItem
             // 
@@ -191,7 +191,7 @@ namespace ElriBex.PrologTracer
             // 
             this.updateToolStripMenuItem.Name = "updateToolStripMenuItem";
             this.updateToolStripMenuItem.Text = "更新";
-            this.updateToolStripMenuItem.Click += new System.EventHandler(this.rerunToolStripMenuItem_Click);
+            this.updateToolStripMenuItem.Click += new System.EventHandler(this.updateToolStripMenuItem_Click);
             // 
             // settingsToolStripMenuItem1
             // 
@@ -214,24 +214,24 @@ namespace ElriBex.PrologTracer
             // addToolStripMenuItem
             // 
             this.addToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.AddNodetoolStripMenuItem4,
-            this.AddNegativeNodetoolStripMenuItem,
+            this.AddNodeToolStripMenuItem,
+            this.AddNegativeNodeToolStripMenuItem,
             this.AndNodeToolStripMenuItem,
             this.AddProtestNodeToolStripMenuItem});
             this.addToolStripMenuItem.Name = "addToolStripMenuItem";
             this.addToolStripMenuItem.Text = "追加";
             // 
-            // AddNodetoolStripMenuItem4
+            // AddNodeToolStripMenuItem
             // 
-            this.AddNodetoolStripMenuItem4.Name = "AddNodetoolStripMenuItem4";
-            this.AddNodetoolStripMenuItem4.Text = "ノード";
-            this.AddNodetoolStripMenuItem4.Click += new System.EventHandler(this.AddNodetoolStripMenuItem4_Click);
+            this.AddNodeToolStripMenuItem.Name = "AddNodeToolStripMenuItem";
+            this.AddNodeToolStripMenuItem.Text = "ノード";
+            this.AddNodeToolStripMenuItem.Click += new System.EventHandler(this.AddNodeToolStripMenuItem_Click);
             // 
-            // AddNegativeNodetoolStripMenuItem
+            // AddNegativeNodeToolStripMenuItem
             // 
-            this.AddNegativeNodetoolStripMenuItem.Name = "AddNegativeNodetoolStripMenuItem";
-            this.AddNegativeNodetoolStripMenuItem.Text = "否定ノード";
-            this.AddNegativeNodetoolStripMenuItem.Click += new System.EventHandler(this.AddNegativeNodetoolStripMenuItem_Click);
+            this.AddNegativeNodeToolStripMenuItem.Name = "AddNegativeNodeToolStripMenuItem";
+            this.AddNegativeNodeToolStripMenuItem.Text = "否定ノード";
+            this.AddNegativeNodeToolStripMenuItem.Click += new System.EventHandler(this.AddNegativeNodeToolStripMenuItem_Click);
             // 
             // AndNodeToolStripMenuItem
             // 
@@ -359,10 +359,10 @@ namespace ElriBex.PrologTracer
             this.MainMenuStrip = this.menuStrip1;
             this.Name = "PrologTraceForm";
             this.Text = "Prolog Tracer";
-            this.Load += new System.EventHandler(this.UMLClassEditorForm_Load);
-            this.Resize += new System.EventHandler(this.UMLClassEditorForm_Resize);
-            this.Activated += new System.EventHandler(this.UMLClassEditorForm_Activated);
-            this.Closing += new System.ComponentModel.CancelEventHandler(this.UMLClassEditorForm_Closing);
+            this.Load += new System.EventHandler(this.PrologTraceForm_Load);
+            this.Resize += new System.EventHandler(this.PrologTraceForm_Resize);
+            this.Activated += new System.EventHandler(this.PrologTraceForm_Activated);
+            this.Closing += new System.ComponentModel.CancelEventHandler(this.PrologTraceForm_Closing);
             this.menuStrip1.ResumeLayout(false);
             this.menuStrip1.PerformLayout();
             this.contextMenuStrip1.ResumeLayout(false);

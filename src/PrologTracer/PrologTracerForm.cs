@@ -32,8 +32,8 @@ namespace ElriBex.PrologTracer
         private System.Windows.Forms.MenuStrip menuStrip1;
         private System.Windows.Forms.ToolStripMenuItem saveToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem zoomToolStripMenuItem;
-        private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem2;
-        private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem3;
+        private System.Windows.Forms.ToolStripMenuItem zoomInToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem zoomOutToolStripMenuItem;
         private System.Windows.Forms.Timer doubleClickTimer;
         private System.Windows.Forms.SaveFileDialog saveFileDialog2;
         private System.Windows.Forms.ToolStripMenuItem saveAsBmpToolStripMenuItem;
@@ -43,8 +43,8 @@ namespace ElriBex.PrologTracer
         private System.Windows.Forms.ToolStripMenuItem editToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem editAllToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem addToolStripMenuItem;
-        private System.Windows.Forms.ToolStripMenuItem AddNodetoolStripMenuItem4;
-        private System.Windows.Forms.ToolStripMenuItem AddNegativeNodetoolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem AddNodeToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem AddNegativeNodeToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem DeleteNodeToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem AndNodeToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem AddProtestNodeToolStripMenuItem;
@@ -274,12 +274,12 @@ namespace ElriBex.PrologTracer
                     }
 
                     // ノードの親子関係に一致するIDがあるかどうか
-                    bool flg1 = nodeRelationList.Exists(
+                    bool relationExists = nodeRelationList.Exists(
                         delegate(NodeRelation vn)
                         {
                             return vn.NodeId == nodeid;
                         });
-                    if (flg1)
+                    if (relationExists)
                     {
                         NodeRelation foundRelation = nodeRelationList.Find(
                             delegate(NodeRelation vn)
@@ -392,9 +392,8 @@ namespace ElriBex.PrologTracer
                             }
                             if (tempNode != null)
                             {
-                                int addPoint = 0;
-                                // tempNode上に属性ノードがある場合の下へのシフト量を取得する
-                                addPoint = tempNode.GetNameAndArgumentsHeight() + 1;
+                                                                // tempNode上に属性ノードがある場合の下へのシフト量を取得する
+                                int addPoint = tempNode.GetNameAndArgumentsHeight() + 1;
                                 for (int index = 0; index < tempNode.Child.Count; index++)
                                 {
                                     addPoint += ((ClassNode)tempNode.Child[index]).GetNameAndArgumentsHeight() + 1;
@@ -499,23 +498,23 @@ namespace ElriBex.PrologTracer
                         // preNodeとノードを結合する
                         if (!flg)
                         {
-                            System.Drawing.Point prefpoint = new System.Drawing.Point(preNode.Location.X + preNode.Width, preNode.Location.Y + 25);
+                            System.Drawing.Point preNodePoint = new System.Drawing.Point(preNode.Location.X + preNode.Width, preNode.Location.Y + 25);
                             System.Drawing.Point endpoint = new System.Drawing.Point(node.Location.X, node.Location.Y + 25);
-                            ClassConnector cc1 = new ClassConnector(node, preNode, endpoint, prefpoint);
-                            cc1.ConnectType = ConnectionType.Generalization;
-                            cc1.LineWidth = 3;
-                            cc1.initConnectPoint();
-                            chartControl1.ConnectorList.Add(cc1);
+                            ClassConnector classConnector = new ClassConnector(node, preNode, endpoint, preNodePoint);
+                            classConnector.ConnectType = ConnectionType.Generalization;
+                            classConnector.LineWidth = 3;
+                            classConnector.initConnectPoint();
+                            chartControl1.ConnectorList.Add(classConnector);
                         }
                         else
                         {
-                            System.Drawing.Point prefpoint = new System.Drawing.Point(preNode.Location.X + preNode.Width, preNode.Location.Y + 25);
+                            System.Drawing.Point preNodePoint = new System.Drawing.Point(preNode.Location.X + preNode.Width, preNode.Location.Y + 25);
                             System.Drawing.Point endpoint = new System.Drawing.Point(node.Location.X, node.Location.Y + 25);
-                            ClassConnector cc1 = new ClassConnector(node, preNode, endpoint, prefpoint);
-                            cc1.ConnectType = ConnectionType.Generalization;
-                            cc1.LineWidth = 3;
-                            cc1.Negative = true;
-                            cc1.Shift = 10;
+                            ClassConnector classConnector = new ClassConnector(node, preNode, endpoint, preNodePoint);
+                            classConnector.ConnectType = ConnectionType.Generalization;
+                            classConnector.LineWidth = 3;
+                            classConnector.Negative = true;
+                            classConnector.Shift = 10;
                             bool endFlg = false;
                             foreach (Clause cl in andList)
                             {
@@ -523,8 +522,7 @@ namespace ElriBex.PrologTracer
                                 {
                                     if (TokenEquals(c.Token, andt.Token))
                                     {
-                                        String id = cl.Head.UniqueID;
-                                        ClassNode tempNode = (ClassNode)(chartControl1.NodeList.FindNode(id));
+                                        ClassNode tempNode = (ClassNode)(chartControl1.NodeList.FindNode(cl.Head.UniqueID));
                                         if (tempNode != null)
                                         {
                                             System.Drawing.Point headFromPoint = new System.Drawing.Point(preNode.Location.X + preNode.Width, preNode.Location.Y + 25);
@@ -558,34 +556,32 @@ namespace ElriBex.PrologTracer
                     }
 
                     // 現在と一個前のIDをハッシュの対応文で作成する
-                    int prenum = 0;
-                    int aftnum = 0;
                     String cid = getChildId(t, nodeid);
                     List<String> idList = removeChildList(getAllChildList(terms, andList, nodeid), andList);
-                    prenum = idList.Count;
-                    aftnum = findNodeId(idList, cid);
-                    int mag = 100;
+                    int childCount = idList.Count;
+                    int childIndex = findNodeId(idList, cid);
+                    int margin = 100;
                     // 数を比べてルールのサイズを求める
-                    if (prenum != 0)
+                    if (childCount != 0)
                     {
                         // 計算用の座標
-                        if (prenum > 2 && aftnum != -1)
+                        if (childCount > 2 && childIndex != -1)
                         {
-                            mag = ((prenum - aftnum - 1) * 25) + 100;
+                            margin = ((childCount - childIndex - 1) * 25) + 100;
                             if (cid.StartsWith(@"\+"))
                             {
-                                mag += ((prenum - aftnum + 1) * 25);
+                                margin += ((childCount - childIndex + 1) * 25);
                             }
                         }
                     }
                     // 表示用の座標を求める
                     if (node.Parent != null)
                     {
-                        point.X = node.Parent.Location.X + node.Parent.Size.Width + mag;
+                        point.X = node.Parent.Location.X + node.Parent.Size.Width + margin;
                     }
                     else
                     {
-                        point.X = node.Location.X + node.Size.Width + mag;
+                        point.X = node.Location.X + node.Size.Width + margin;
                     }
                     if (maxHeight < node.Location.Y + node.Size.Height)
                     {
@@ -628,7 +624,7 @@ namespace ElriBex.PrologTracer
             if (hvalue > 0)
             {
                 hScrollBar1.Maximum = hvalue;
-                hScrollBar1.LargeChange = (int)(hvalue / 20);
+                hScrollBar1.LargeChange = hvalue / 20;
                 hScrollBar1.Maximum += hScrollBar1.LargeChange;
             }
             else
@@ -639,7 +635,7 @@ namespace ElriBex.PrologTracer
             if (vvalue > 0)
             {
                 vScrollBar1.Maximum = vvalue;
-                vScrollBar1.LargeChange = (int)(vvalue / 20);
+                vScrollBar1.LargeChange = vvalue / 20;
                 vScrollBar1.Maximum += vScrollBar1.LargeChange;
             }
             else
@@ -800,7 +796,7 @@ namespace ElriBex.PrologTracer
                 parent = null;
                 foreach (Term c in t)
                 {
-                    NodeRelation viewNode = new NodeRelation();
+                    NodeRelation relation = new NodeRelation();
                     // 現在のIDを取得する
                     String nodeid = c.UniqueID;
                     if (nodeid.StartsWith(@"\+"))
@@ -825,32 +821,32 @@ namespace ElriBex.PrologTracer
                         }
                     }
                     // ノードのルールIDを取得する
-                    viewNode.NodeId = node.ID;
+                    relation.NodeId = node.ID;
                     if (parent == null)
                     {
                         // 親ノードがない場合は自分を親とする
-                        viewNode.ParentId = node.ID;
+                        relation.ParentId = node.ID;
                     }
                     else
                     {
-                        viewNode.ParentId = parent.ID;
+                        relation.ParentId = parent.ID;
                     }
                     // ノードIDがnodeRelationListに格納されているか調べる
                     bool flg = nodeRelationList.Exists(
                         delegate(NodeRelation vn)
                         {
-                            return vn.NodeId == viewNode.NodeId;
+                            return vn.NodeId == relation.NodeId;
                         });
                     if (!flg)
                     {
-                        viewNode.Flag = defaultView;
+                        relation.Flag = defaultView;
                         // 自分が親なら表示する
-                        if (viewNode.NodeId == viewNode.ParentId)
+                        if (relation.NodeId == relation.ParentId)
                         {
-                            viewNode.Flag = true;
+                            relation.Flag = true;
                         }
                         // ノードの親子関係を格納する
-                        nodeRelationList.Add(viewNode);
+                        nodeRelationList.Add(relation);
                     }
                     // 一個前のノードを格納する
                     parent = node;
@@ -924,7 +920,7 @@ namespace ElriBex.PrologTracer
         // ノードを編集する
         private void editNode()
         {
-            Object node = "";
+            Object targetTerm = "";
             bool findFlg = false;
             foreach (List<Term> t in terms)
             {
@@ -932,7 +928,7 @@ namespace ElriBex.PrologTracer
                 {
                     if (currentNode.ID.ToString() == c.UniqueID)
                     {
-                        node = c;
+                        targetTerm = c;
                         findFlg = true;
                         break;
                     }
@@ -941,7 +937,7 @@ namespace ElriBex.PrologTracer
                         Term nt = (Term)c.Args[0];
                         if (currentNode.ID.ToString() == @"\+" + nt.UniqueID)
                         {
-                            node = nt;
+                            targetTerm = nt;
                             break;
                         }
                     }
@@ -951,19 +947,19 @@ namespace ElriBex.PrologTracer
                     break;
                 }
             }
-            if (node is string && (string)node == "")
+            if (targetTerm is string && (string)targetTerm == "")
             {
                 return;
             }
             // 編集対象（ターム情報の場合は複製）
             Object editTarget;
-            if (node is string)
+            if (targetTerm is string)
             {
-                editTarget = node;
+                editTarget = targetTerm;
             }
             else
             {
-                editTarget = (Term)((Term)node).Clone();
+                editTarget = ((Term)targetTerm).Clone();
             }
             // ノード編集フォームを作成する
             NodeEditDialog nodeEditDialog = new NodeEditDialog(editTarget.ToString(), false);
@@ -1069,15 +1065,14 @@ namespace ElriBex.PrologTracer
                     }
                 }
                 // ツリーの木を更新する
-                List<PrologData> data = new List<PrologData>();
-                data = getDataList(currentTerm.RootNodeGUID);
-                Program pp = new Program();
-                pp.resetTerm(data);
+                List<PrologData> data = getDataList(currentTerm.RootNodeGUID);
+                Program program = new Program();
+                program.resetTerm(data);
                 chartControl1.NodeList.Clear();
                 chartControl1.ConnectorList.Clear();
-                Terms = pp.Terms;
-                AndList = pp.AndList;
-                setNode(pp.Terms, pp.AndList);
+                Terms = program.Terms;
+                AndList = program.AndList;
+                setNode(program.Terms, program.AndList);
             }
         }
 		
@@ -1133,8 +1128,8 @@ namespace ElriBex.PrologTracer
 
                 if (currentNode.ID.ToString().StartsWith(@"\+"))
                 {
-                    AddNegativeNodetoolStripMenuItem.Enabled = false;
-                    AddNegativeNodetoolStripMenuItem.Visible = false;
+                    AddNegativeNodeToolStripMenuItem.Enabled = false;
+                    AddNegativeNodeToolStripMenuItem.Visible = false;
                     AndNodeToolStripMenuItem.Enabled = false;
                     AndNodeToolStripMenuItem.Visible = false;
                     AddProtestNodeToolStripMenuItem.Enabled = false;
@@ -1174,8 +1169,8 @@ namespace ElriBex.PrologTracer
                         DetachNodeToolStripMenuItem.Enabled = false;
                         DetachNodeToolStripMenuItem.Visible = false;
                     }
-                    AddNegativeNodetoolStripMenuItem.Enabled = flg;
-                    AddNegativeNodetoolStripMenuItem.Visible = flg;
+                    AddNegativeNodeToolStripMenuItem.Enabled = flg;
+                    AddNegativeNodeToolStripMenuItem.Visible = flg;
                     AndNodeToolStripMenuItem.Enabled = flg;
                     AndNodeToolStripMenuItem.Visible = flg;
 
@@ -1263,20 +1258,20 @@ namespace ElriBex.PrologTracer
                     // エレメント情報のオブジェクトがstring型はunknowではない場合(string型は'unknow'属性の場合string型のため)
                     if (!(o is string) && !(o is bool) && o != null)
                     {
-                        Term attrubuteTerm = (Term)o;
+                        Term attributeTerm = (Term)o;
                         // 更新するターム情報を取得する
                         Term term = getTerm(updateNode.ID.ToString());
                         if (term == null)
                         {
                             return;
                         }
-                        if (attrubuteTerm.AttributeClosed)
+                        if (attributeTerm.AttributeClosed)
                         {
                             updateFlg = true;
                         }
                         if (!updateFlg)
                         {
-                            foreach (object childArgument in attrubuteTerm.Args)
+                            foreach (object childArgument in attributeTerm.Args)
                             {
                                 updateFlg |= checkUpdateOpenStructureSub(childArgument);
                             }
@@ -1295,18 +1290,18 @@ namespace ElriBex.PrologTracer
                     {
                         if (!(o is string) && !(o is bool) && o != null)
                         {
-                            Term attrubuteTerm = (Term)o;
+                            Term attributeTerm = (Term)o;
                             Term term = getTerm(updateNode.ID.ToString());
                             if (term == null)
                             {
                                 return;
                             }
-                            if (attrubuteTerm.AttributeClosed)
+                            if (attributeTerm.AttributeClosed)
                             {
-                                attrubuteTerm.AttributeClosed = false;
+                                attributeTerm.AttributeClosed = false;
                                 tempAttributeClosedHash[updateNode.ID.ToString()] = term.Clone();
                             }
-                            foreach (object childArgument in attrubuteTerm.Args)
+                            foreach (object childArgument in attributeTerm.Args)
                             {
                                 tempAttributeClosedHash = updateOpenStructureSub(updateNode.ID.ToString(), childArgument, tempAttributeClosedHash);
                             }
@@ -1314,9 +1309,9 @@ namespace ElriBex.PrologTracer
                     }
                 }
                 attributeClosedHash_.Clear();
-                foreach (DictionaryEntry tempHash in tempAttributeClosedHash)
+                foreach (DictionaryEntry entry in tempAttributeClosedHash)
                 {
-                    attributeClosedHash_[tempHash.Key] = tempHash.Value;
+                    attributeClosedHash_[entry.Key] = entry.Value;
                 }
                 chartControl1.NodeList.Clear();
                 chartControl1.ConnectorList.Clear();
@@ -1381,20 +1376,20 @@ namespace ElriBex.PrologTracer
                     // エレメント情報のオブジェクトがstring型はunknowではない場合
                     if (!(o is string) && !(o is bool) && o != null)
                     {
-                        Term attrubuteTerm = (Term)o;
+                        Term attributeTerm = (Term)o;
                         // 更新するターム情報を取得する
                         Term term = getTerm(updateNode.ID.ToString());
                         if (term == null)
                         {
                             return;
                         }
-                        if (!attrubuteTerm.AttributeClosed)
+                        if (!attributeTerm.AttributeClosed)
                         {
                             updateFlg = true;
                         }
                         if (!updateFlg)
                         {
-                            foreach (object childArgument in attrubuteTerm.Args)
+                            foreach (object childArgument in attributeTerm.Args)
                             {
                                 updateFlg |= checkUpdateCloseStructureSub(childArgument);
                             }
@@ -1413,17 +1408,17 @@ namespace ElriBex.PrologTracer
                     {
                         if (!(o is string) && !(o is bool) && o != null)
                         {
-                            Term attrubuteTerm = (Term)o;
+                            Term attributeTerm = (Term)o;
                             Term term = getTerm(updateNode.ID.ToString());
                             if (term == null)
                             {
                                 return;
                             }
-                            if (!attrubuteTerm.AttributeClosed)
+                            if (!attributeTerm.AttributeClosed)
                             {
-                                attrubuteTerm.AttributeClosed = true;
+                                attributeTerm.AttributeClosed = true;
                             }
-                            foreach (object childArgument in attrubuteTerm.Args)
+                            foreach (object childArgument in attributeTerm.Args)
                             {
                                 updateCloseStructureSub(updateNode.ID.ToString(), childArgument);
                             }
@@ -1506,8 +1501,8 @@ namespace ElriBex.PrologTracer
                 if (obj != null)
                 {
                     nodeStateManager.Change(terms, andList, nodeRelationList, attributeClosedHash_);
-                    Term attrubuteTerm = (Term)obj;
-                    if (attrubuteTerm.AttributeClosed)
+                    Term attributeTerm = (Term)obj;
+                    if (attributeTerm.AttributeClosed)
                     {
                         // 更新するターム情報を取得する
                         Term term = getTerm(currentNode.ID.ToString());
@@ -1515,12 +1510,12 @@ namespace ElriBex.PrologTracer
                         {
                             return;
                         }
-                        attrubuteTerm.AttributeClosed = false;
+                        attributeTerm.AttributeClosed = false;
                         attributeClosedHash_[currentNode.ID.ToString()] = term.Clone();
                     }
                     else
                     {
-                        attrubuteTerm.AttributeClosed = true;
+                        attributeTerm.AttributeClosed = true;
                         attributeClosedHash_.Remove(currentNode.ID.ToString());
                     }
                     chartControl1.NodeList.Clear();
@@ -1653,7 +1648,7 @@ namespace ElriBex.PrologTracer
         /// <summary>
         /// Formのロード時に呼び出される関数
         /// </summary>
-        private void UMLClassEditorForm_Load(object sender, EventArgs e)
+        private void PrologTraceForm_Load(object sender, EventArgs e)
         {
             this.Text = "Result";
             this.OnResize(e);
@@ -1790,7 +1785,7 @@ namespace ElriBex.PrologTracer
         private void mnuDelAssociation_Click(object sender, EventArgs e)
         {
             // 削除するコネクションリスト
-            ArrayList arList = new ArrayList();
+            ArrayList associationClassConnectors = new ArrayList();
             bool hasNAry = false;
             UMLConnector deleteUMLConnector = null;
 
@@ -1812,11 +1807,11 @@ namespace ElriBex.PrologTracer
                 }
                 if ((c is AssociationClassConnector) && ((AssociationClassConnector)c).Connector.Equals(deleteUMLConnector))
                 {
-                    arList.Add(c);
+                    associationClassConnectors.Add(c);
                 }
             }
 
-            foreach (object o in arList)
+            foreach (object o in associationClassConnectors)
             {
                 if (o is AssociationClassConnector)
                 {
@@ -1875,7 +1870,7 @@ namespace ElriBex.PrologTracer
             this.Update();
         }
 
-        private void UMLClassEditorForm_Resize(object sender, EventArgs e)
+        private void PrologTraceForm_Resize(object sender, EventArgs e)
         {
             Size windowSize = Size;
             if (windowSize.Width > chartControl1.Size.Width || windowSize.Height - this.menuStrip1.Size.Height > chartControl1.Size.Height)
@@ -1885,12 +1880,12 @@ namespace ElriBex.PrologTracer
             resizeScrollBar(true);
         }
 
-        private void UMLClassEditorForm_Activated(object sender, EventArgs e)
+        private void PrologTraceForm_Activated(object sender, EventArgs e)
         {
             this.ConnectMode = false;
         }
 
-        private void UMLClassEditorForm_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        private void PrologTraceForm_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
             if (editFlg)
             {
@@ -1939,11 +1934,11 @@ namespace ElriBex.PrologTracer
                 ClassNode from = (ClassNode)cc.From;
                 from.ConnectorFromCount[(int)cc.ConnectFromSide, (int)cc.ConnectFromRange - 1]--;
 
-                from = (ClassNode)cc.To;
-                from.ConnectorToCount[(int)cc.ConnectToSide, (int)cc.ConnectToRange - 1]--;
+                ClassNode to = (ClassNode)cc.To;
+                to.ConnectorToCount[(int)cc.ConnectToSide, (int)cc.ConnectToRange - 1]--;
 
                 // 同じタイプの子ノードに１つしかコネクトがなくなった場合
-                if (from.ConnectorToCount[(int)cc.ConnectToSide, (int)cc.ConnectToRange - 1] <= 1)
+                if (to.ConnectorToCount[(int)cc.ConnectToSide, (int)cc.ConnectToRange - 1] <= 1)
                 {
                     foreach (ElriBex.ChartControl.Connectors.Connector c in chartControl1.ConnectorList)
                     {
@@ -1965,14 +1960,14 @@ namespace ElriBex.PrologTracer
 
         }
 
-        private void toolStripMenuItem2_Click(object sender, EventArgs e)
+        private void zoomInToolStripMenuItem_Click(object sender, EventArgs e)
         {
             chartControl1.DrawScale += 0.1f;
             resizeScrollBar(false);
             chartControl1.Update();
         }
 
-        private void toolStripMenuItem3_Click(object sender, EventArgs e)
+        private void zoomOutToolStripMenuItem_Click(object sender, EventArgs e)
         {
             chartControl1.DrawScale -= 0.1f;
             resizeScrollBar(false);
@@ -2050,8 +2045,7 @@ namespace ElriBex.PrologTracer
                             resetToken.Add("r");
                             resetToken.Add(tempRNum.ToString());
                             termsb.Append("r,");
-                            string tr = tempRNum.ToString();
-                            termsb.Append(tr + ",");
+                            termsb.Append(tempRNum.ToString() + ",");
                             index++;
                             // Token = o,0,a,0番以下のToken情報を変更する
                             changeChildToken(tl, tempToken, resetToken);
@@ -2084,13 +2078,13 @@ namespace ElriBex.PrologTracer
                             {
                                 return s.Data == termsb.ToString() && s.RootNodeGUID == t.RootNodeGUID;
                             });
-                    NodeRelation found2 =
+                    NodeRelation foundRelation =
                         nodeRelationList.Find(
                             delegate(NodeRelation vn)
                             {
                                 return vn.NodeId == nodeid;
                             });
-                    if (found == null && found2 != null && found2.Flag == true)
+                    if (found == null && foundRelation != null && foundRelation.Flag == true)
                     {
                         if (rootNodeGUID == null || (rootNodeGUID != null && rootNodeGUID == t.RootNodeGUID))
                         {
@@ -2182,8 +2176,7 @@ namespace ElriBex.PrologTracer
                             resetToken.Add("r");
                             resetToken.Add(tempRNum.ToString());
                             termsb.Append("r,");
-                            string tr = tempRNum.ToString();
-                            termsb.Append(tr + ",");
+                            termsb.Append(tempRNum.ToString() + ",");
                             index++;
                             // Token = o,0,a,0番以下のToken情報を変更する
                             changeChildToken(tl, tempToken, resetToken);
@@ -2216,13 +2209,13 @@ namespace ElriBex.PrologTracer
                             {
                                 return s.Data == termsb.ToString() && s.RootNodeGUID == t.RootNodeGUID;
                             });
-                    NodeRelation found2 =
+                    NodeRelation foundRelation =
                         nodeRelationList.Find(
                             delegate(NodeRelation vn)
                             {
                                 return vn.NodeId == nodeid;
                             });
-                    if (found == null && found2 != null)
+                    if (found == null && foundRelation != null)
                     {
                         if (rootNodeGUID == null || (rootNodeGUID != null && rootNodeGUID == t.RootNodeGUID))
                         {
@@ -2456,15 +2449,14 @@ namespace ElriBex.PrologTracer
                     }
                 }
                 // ツリーの木を更新する
-                List<PrologData> data = new List<PrologData>();
-                data = getDataList(currentTerm.RootNodeGUID);
-                Program pp = new Program();
-                pp.resetTerm(data);
+                List<PrologData> data = getDataList(currentTerm.RootNodeGUID);
+                Program program = new Program();
+                program.resetTerm(data);
                 chartControl1.NodeList.Clear();
                 chartControl1.ConnectorList.Clear();
-                Terms = pp.Terms;
-                AndList = pp.AndList;
-                setNode(pp.Terms, pp.AndList);
+                Terms = program.Terms;
+                AndList = program.AndList;
+                setNode(program.Terms, program.AndList);
             }
         }
 
@@ -2573,7 +2565,7 @@ namespace ElriBex.PrologTracer
                     Object newTerm = termReplace(term, replacewith);
                     if (newTerm is string)
                     {
-                        tTerm = (string)newTerm;
+                        tTerm = newTerm;
                     }
                     else
                     {
@@ -2797,13 +2789,13 @@ namespace ElriBex.PrologTracer
             foreach (String t in tokenList)
             {
                 // 再帰的に組み込まれているかどうか
-                int index = t.IndexOf("(");
-                if (s != t && index > 0)
+                int openParenIndex = t.IndexOf("(");
+                if (s != t && openParenIndex > 0)
                 {
-                    int index2 = s.IndexOf(")");
-                    if (index2 > 0)
+                    int closeParenIndex = s.IndexOf(")");
+                    if (closeParenIndex > 0)
                     {
-                        if (index < index2)
+                        if (openParenIndex < closeParenIndex)
                         {
                             term.Args.Add(CreateTerm(t));
                         }
@@ -2854,18 +2846,17 @@ namespace ElriBex.PrologTracer
                         {
                             break;
                         }
-                        Term c1 = t[index];
+                        Term nextTerm = t[index];
                         //現在のIDを取得する
-                        String id1 = c1.UniqueID;
-                        if (id1.StartsWith(@"\+"))
+                        String nextId = nextTerm.UniqueID;
+                        if (nextId.StartsWith(@"\+"))
                         {
-                            Term nt = (Term)c1.Args[0];
-                            id1 = @"\+" + nt.UniqueID;
+                            Term nt = (Term)nextTerm.Args[0];
+                            nextId = @"\+" + nt.UniqueID;
                         }
-                        bool findFlg = findList.Contains(id1);
-                        if (!findFlg)
+                        if (!findList.Contains(nextId))
                         {
-                            findList.Add(id1);
+                            findList.Add(nextId);
                         }
                     }
                 }
@@ -2909,8 +2900,7 @@ namespace ElriBex.PrologTracer
                     {
                         for (int index = 0; index < cl.Body.Count; index++)
                         {
-                            String changeStr = cl.Body[index].UniqueID;
-                            changeList.Remove(changeStr);
+                            changeList.Remove(cl.Body[index].UniqueID);
                         }
                     }
                 }
@@ -2948,8 +2938,7 @@ namespace ElriBex.PrologTracer
                     findList.Add(headId);
                     for(int index = 0; index < cl.Body.Count; index++)
                     {
-                        String id2 = cl.Body[index].UniqueID;
-                        findList.Add(id2);
+                        findList.Add(cl.Body[index].UniqueID);
                     }
                     break;
                 }
@@ -3068,32 +3057,32 @@ namespace ElriBex.PrologTracer
             {
                 return;
             }
-            List<Term> tll = getAllChildTermList(terms, andList, id);
-            int headToken = currentTerm.Token.Count;
-            if (headToken == 1)
+            List<Term> childTerms = getAllChildTermList(terms, andList, id);
+            int headTokenLength = currentTerm.Token.Count;
+            if (headTokenLength == 1)
             {
-                headToken = 0;
+                headTokenLength = 0;
             }
+            int maxOrNumber = 0;
             int maxAndNumber = 0;
-            int maxONumber = 0;
-            foreach (Term t in tll)
+            foreach (Term t in childTerms)
             {
                 List<String> s = t.Token;
-                if (headToken < s.Count)
+                if (headTokenLength < s.Count)
                 {
                     try
                     {
-                        int tempAndNumber = int.Parse(s[headToken + 1]);
+                        int tempOrNumber = int.Parse(s[headTokenLength + 1]);
+                        // 表示されている中で一番数の大きい値を取得するため
+                        if (maxOrNumber <= tempOrNumber)
+                        {
+                            maxOrNumber = tempOrNumber + 1;
+                        }
+                        int tempAndNumber = int.Parse(s[headTokenLength + 3]);
                         // 表示されている中で一番数の大きい値を取得するため
                         if (maxAndNumber <= tempAndNumber)
                         {
                             maxAndNumber = tempAndNumber + 1;
-                        }
-                        int tempONumber = int.Parse(s[headToken + 3]);
-                        // 表示されている中で一番数の大きい値を取得するため
-                        if (maxONumber <= tempONumber)
-                        {
-                            maxONumber = tempONumber + 1;
                         }
                     }
                     catch (Exception e) { }
@@ -3101,7 +3090,7 @@ namespace ElriBex.PrologTracer
             }
             if (isProtest)
             {
-                maxAndNumber = -1;
+                maxOrNumber = -1;
                 List<string> tempResetToken = new List<string>();
                 foreach (String s in currentTerm.Token)
                 {
@@ -3114,24 +3103,24 @@ namespace ElriBex.PrologTracer
                 {
                     tempResetToken.Add("o");
                 }
-                foreach (Term t in tll)
+                foreach (Term t in childTerms)
                 {
                     if (t.Token.Count == currentTerm.Token.Count + 4 && prefixSearchToken(t.Token, tempResetToken))
                     {
-                        int tempAndNumber = int.Parse(t.Token[t.Token.Count - 3]);
-                        if (maxAndNumber == -1)
+                        int tempOrNumber = int.Parse(t.Token[t.Token.Count - 3]);
+                        if (maxOrNumber == -1)
                         {
-                            maxAndNumber = tempAndNumber;
+                            maxOrNumber = tempOrNumber;
                         }
-                        if (tempAndNumber < maxAndNumber)
+                        if (tempOrNumber < maxOrNumber)
                         {
-                            maxAndNumber = tempAndNumber;
+                            maxOrNumber = tempOrNumber;
                         }
                     }
                 }
-                if (maxAndNumber == -1)
+                if (maxOrNumber == -1)
                 {
-                    maxAndNumber = 0;
+                    maxOrNumber = 0;
                 }
             }
             List<string> resetToken = new List<string>();
@@ -3146,7 +3135,7 @@ namespace ElriBex.PrologTracer
                     resetToken.Add(currentTerm.Token[index]);
                 }
             }
-            List<string> childToken = createToken(resetToken, maxAndNumber, maxONumber, isNegative, isAnd, isProtest, currentTerm.RootNodeGUID);
+            List<string> childToken = createToken(resetToken, maxOrNumber, maxAndNumber, isNegative, isAnd, isProtest, currentTerm.RootNodeGUID);
 
             StringBuilder data = new StringBuilder();
             data.Append("[");
@@ -3155,8 +3144,7 @@ namespace ElriBex.PrologTracer
 
             data.Append("," + getNewNodeName() + "()");
 
-            List<PrologData> datalist = new List<PrologData>();
-            datalist = getDataList(currentTerm.RootNodeGUID);
+            List<PrologData> datalist = getDataList(currentTerm.RootNodeGUID);
             datalist = addDataList(datalist, data.ToString(), isNegative, isAnd, isProtest, currentTerm.RootNodeGUID);
             nodeStateManager.Change(terms, andList, nodeRelationList, attributeClosedHash_);
             Program p = new Program();
@@ -3185,11 +3173,11 @@ namespace ElriBex.PrologTracer
             List<string> deleteNodeId = searchDeleteNodeId(id);
             deleteNodeId.Insert(0, id);
             // 自分の否定関係にあるものを削除する
-            List<string> negeteList = searchDeleteNegativeNodeId(id);
-            if (negeteList != null && negeteList.Count > 0)
+            List<string> negativeList = searchDeleteNegativeNodeId(id);
+            if (negativeList != null && negativeList.Count > 0)
             {
-                deleteNodeId.AddRange(negeteList);
-                foreach (string negId in negeteList)
+                deleteNodeId.AddRange(negativeList);
+                foreach (string negId in negativeList)
                 {
                     deleteNodeId.AddRange(searchDeleteNodeId(negId));
                 }
@@ -3199,8 +3187,7 @@ namespace ElriBex.PrologTracer
                 deleteNodeRelation(s);
             }
             List<string> deleteDataId = new List<string>();
-            List<PrologData> data = new List<PrologData>();
-            data = getDataList(currentTerm.RootNodeGUID);
+            List<PrologData> data = getDataList(currentTerm.RootNodeGUID);
             foreach (String ds in deleteNodeId)
             {
                 String tempData = idToData(ds, true);
@@ -3248,10 +3235,10 @@ namespace ElriBex.PrologTracer
                 }
             }
             // 自分の否定関係にあるものを削除する
-            List<string> negeteList = searchDeleteNegativeNodeId(id);
-            if (negeteList != null && negeteList.Count > 0)
+            List<string> negativeList = searchDeleteNegativeNodeId(id);
+            if (negativeList != null && negativeList.Count > 0)
             {
-                foreach (string negId in negeteList)
+                foreach (string negId in negativeList)
                 {
                     deleteNodeId.Add(negId);
                     if (!deleteNodeHash.Contains(negId))
@@ -3270,7 +3257,7 @@ namespace ElriBex.PrologTracer
                 }
             }
             List<String> changeIdList = new List<string>();
-            List<String> nonDupTerms = new List<string>();
+            List<String> nonDupIds = new List<string>();
             foreach (List<Term> nodeList in terms)
             {
                 // 一致するものがあったら追加する
@@ -3284,14 +3271,14 @@ namespace ElriBex.PrologTracer
                         });
                     if (deleteNodeIdFound != null)
                     {
-                        string nonDupTermsFound = nonDupTerms.Find(
+                        string nonDupIdFound = nonDupIds.Find(
                             delegate(String id2)
                             {
                                 return id2 == deleteNodeIdFound;
                             });
-                        if (nonDupTermsFound == null)
+                        if (nonDupIdFound == null)
                         {
-                            nonDupTerms.Add(deleteNodeIdFound);
+                            nonDupIds.Add(deleteNodeIdFound);
                         }
                     }
                 }
@@ -3301,7 +3288,7 @@ namespace ElriBex.PrologTracer
             Guid g = Guid.NewGuid();
             String rootNodeGUID = g.ToString("N");
             List<PrologData> tempData = new List<PrologData>();
-            foreach (string s in nonDupTerms)
+            foreach (string s in nonDupIds)
             {
                 Term ct = getTerm(s);
                 List<String> tempToken = new List<string>();
@@ -3357,7 +3344,7 @@ namespace ElriBex.PrologTracer
                 PrologData defaultTempProlog = new PrologData();
                 defaultTempProlog.Data = "[" + changeTokenString + "]," + termsb.ToString();
                 defaultTempProlog.RootNodeGUID = rootNodeGUID;
-                Term chTerm = Program.CreateTerm(@Program.TreeSet(@defaultTempProlog.Data, @defaultTempProlog.RootNodeGUID)); 
+                Term chTerm = Program.CreateTerm(Program.TreeSet(defaultTempProlog.Data, defaultTempProlog.RootNodeGUID)); 
                 changeIdList.Add(getTermNodeid(chTerm));
             }
             // 親子関係を変更する
@@ -3371,11 +3358,10 @@ namespace ElriBex.PrologTracer
             }
             for (int chIdLoop = 0; chIdLoop < changeIdList.Count; chIdLoop++)
             {
-                changeNodeRelation(nonDupTerms[chIdLoop], changeIdList[chIdLoop]);
+                changeNodeRelation(nonDupIds[chIdLoop], changeIdList[chIdLoop]);
             }
 
-            List<PrologData> data = new List<PrologData>();
-            data = getDataList(currentTerm.RootNodeGUID);
+            List<PrologData> data = getDataList(currentTerm.RootNodeGUID);
             foreach (PrologData ts in tempData)
             {
                  data.Add(ts);
@@ -3384,10 +3370,10 @@ namespace ElriBex.PrologTracer
             List<String> deleteDataId = new List<string>();
             foreach (String ds in deleteNodeId)
             {
-                String tempData2 = idToData(ds, true);
-                if (tempData2 != null)
+                String dataToDelete = idToData(ds, true);
+                if (dataToDelete != null)
                 {
-                    deleteDataId.Add(tempData2);
+                    deleteDataId.Add(dataToDelete);
                 }
             }
             foreach (String ds in deleteDataId)
@@ -3423,15 +3409,15 @@ namespace ElriBex.PrologTracer
         private void deleteNodeRelation(String id)
         {
             int index = -1;
-            int index2 = 0;
+            int position = 0;
             foreach (var vn in nodeRelationList)
             {
                 if (id.Equals(vn.NodeId))
                 {
-                    index = index2;
+                    index = position;
                     break;
                 }
-                index2++;
+                position++;
             }
             if (index != -1)
             {
@@ -3468,12 +3454,12 @@ namespace ElriBex.PrologTracer
                         }
                         if (flg)
                         {
-                            Term tt = deleteTermNode.Find(
-                                delegate(Term tt2)
+                            Term listedTerm = deleteTermNode.Find(
+                                delegate(Term candidate)
                                 {
-                                    return tt2.UniqueID == t.UniqueID;
+                                    return candidate.UniqueID == t.UniqueID;
                                 });
-                            if (tt == null)
+                            if (listedTerm == null)
                             {
                                 deleteTermNode.Add(t);
                             }
@@ -3514,21 +3500,21 @@ namespace ElriBex.PrologTracer
         private List<PrologData> removeData(List<PrologData> data, String s, String rootNodeGUID)
         {
             int index = -1;
-            int index2 = 0;
+            int position = 0;
             foreach (var td in data)
             {
                 if (rootNodeGUID != td.RootNodeGUID)
                 {
-                    index2++;
+                    position++;
                 }
                 else
                 {
                     if (td.Data.Equals(s))
                     {
-                        index = index2;
+                        index = position;
                         break;
                     }
-                    index2++;
+                    position++;
                 }
             }
             if (index != -1)
@@ -3566,7 +3552,7 @@ namespace ElriBex.PrologTracer
                 {
                     if (isUniqueIDMatch)
                     {
-                        if (id != term.UniqueID.ToString())
+                        if (id != term.UniqueID)
                         {
                             continue;
                         }
@@ -3632,8 +3618,7 @@ namespace ElriBex.PrologTracer
                     loopCount++;
                 }
                 childToken.Add("e");
-                int tempNum = getTokenMaxAndNum(token, rootNodeGUID);
-                childToken.Add(tempNum.ToString());
+                childToken.Add(getTokenMaxAndNum(token, rootNodeGUID).ToString());
             }
             else if (isNegative && isProtest != false)
             {
@@ -3663,8 +3648,7 @@ namespace ElriBex.PrologTracer
                 if (isAnd)
                 {
                     childToken.RemoveAt(childToken.Count - 1);
-                    int tempNum = getTokenMaxAndNum(token, rootNodeGUID);
-                    childToken.Add(tempNum.ToString());
+                    childToken.Add(getTokenMaxAndNum(token, rootNodeGUID).ToString());
                 }
                 else
                 {
@@ -3924,13 +3908,13 @@ namespace ElriBex.PrologTracer
             return TokenEquals(token1, token2, 0);
         }
 
-        public static bool TokenEquals(List<string> token1, List<string> token2, int index)
+        public static bool TokenEquals(List<string> token1, List<string> token2, int ignoredTailCount)
         {
             if (token1.Count != token2.Count)
             {
                 return false;
             }
-            for (int i = 0; i < token1.Count - index; i++)
+            for (int i = 0; i < token1.Count - ignoredTailCount; i++)
             {
                 if (!token2[i].Equals(token1[i]))
                 {
@@ -4030,7 +4014,7 @@ namespace ElriBex.PrologTracer
         {
             // 履歴用のターム情報保存用
             List<String> histIdList = searchHierarchyNodeId(id, rootNodeGUID);
-            List<Object> nodelist = new List<object>();
+            List<Object> clonedTerms = new List<object>();
             foreach (List<Term> nodeList in Terms)
             {
                 List<Term> newNodeList = new List<Term>();
@@ -4038,57 +4022,57 @@ namespace ElriBex.PrologTracer
                 {
                     newNodeList.Add((Term)t.Clone());
                 }
-                nodelist.Add(newNodeList);
+                clonedTerms.Add(newNodeList);
             }
             Term currentTerm = getTerm(id);
             int i = 0;
-            int fromLength = 0;
-            int toLength = 0;
+            int listIndex = 0;
+            int termIndex = 0;
             foreach (String s in histIdList)
             {
-                Term findTerm = getTempTerm(nodelist, s);
-                fromLength = 0;
-                foreach (List<Term> tempTerm in nodelist)
+                Term siblingTerm = getTempTerm(clonedTerms, s);
+                listIndex = 0;
+                foreach (List<Term> clonedNodeList in clonedTerms)
                 {
-                    toLength = 0;
-                    foreach (Term term in tempTerm)
+                    termIndex = 0;
+                    foreach (Term term in clonedNodeList)
                     {
                         if (rootNodeGUID != term.RootNodeGUID)
                         {
                             continue;
                         }
-                        if (tokenMatch(term.Token, findTerm.Token, 0))
+                        if (tokenMatch(term.Token, siblingTerm.Token, 0))
                         {
                             Term resetTerm = (Term)term.Clone();
                             List<string> tokenList = resetTerm.Token;
-                            tokenList[findTerm.Token.Count - 1] = i.ToString();
+                            tokenList[siblingTerm.Token.Count - 1] = i.ToString();
                             resetTerm.Token = tokenList;
-                            changeTermToken(resetTerm, fromLength, toLength);
+                            changeTermToken(resetTerm, listIndex, termIndex);
                         }
-                        toLength = toLength + 1;
+                        termIndex = termIndex + 1;
                     }
-                    fromLength = fromLength + 1;
+                    listIndex = listIndex + 1;
                 }
                 i++;
             }
             return getTermNodeid(currentTerm);
         }
 
-        private void changeTermToken(Term t, int i, int j)
+        private void changeTermToken(Term t, int listIndex, int termIndex)
         {
-            List<Term> tl = (List<Term>)terms[i];
-            Term tt = tl[j];
-            String oldNodeId = getTermNodeid(tt);
-            tt.Token = t.Token;
-            tt.Id = Program.tdata(idToData(oldNodeId));
+            List<Term> nodeList = (List<Term>)terms[listIndex];
+            Term targetTerm = nodeList[termIndex];
+            String oldNodeId = getTermNodeid(targetTerm);
+            targetTerm.Token = t.Token;
+            targetTerm.Id = Program.tdata(idToData(oldNodeId));
             if (t.ToString().StartsWith(@"\+"))
             {
-                Term nt = (Term)tt.Args[0];
-                nt.Token = tt.Token;
-                nt.Id = tt.Id;
+                Term nt = (Term)targetTerm.Args[0];
+                nt.Token = targetTerm.Token;
+                nt.Id = targetTerm.Id;
             }
             // 新しいノードIDで親子関係を更新する
-            String newNodeId = getTermNodeid(tt);
+            String newNodeId = getTermNodeid(targetTerm);
             if (oldNodeId != newNodeId)
             {
                 changeNodeRelation(oldNodeId, newNodeId);
@@ -4105,11 +4089,11 @@ namespace ElriBex.PrologTracer
             {
                 return null;
             }
-            List<string> deleteNodeId = new List<string>();
-            List<string> deleteONodeId = new List<string>();
+            List<string> andNodeIds = new List<string>();
+            List<string> negativeNodeIds = new List<string>();
 
-            List<Term> deleteTermNode = new List<Term>();
-            List<String> deleteAllNode = new List<String>();
+            List<Term> siblingTerms = new List<Term>();
+            List<String> siblingIds = new List<String>();
             foreach (List<Term> nodeList in terms)
             {
                 foreach (Term t in nodeList)
@@ -4130,43 +4114,43 @@ namespace ElriBex.PrologTracer
                         }
                         if (flg)
                         {
-                            bool found1 = deleteTermNode.Exists(
+                            bool alreadyListed = siblingTerms.Exists(
                                 delegate(Term vn)
                                 {
                                     return TokenEquals(vn.Token, t.Token);
                                 });
-                            if (!found1)
+                            if (!alreadyListed)
                             {
-                                deleteTermNode.Add(t);
+                                siblingTerms.Add(t);
                             }
                         }
                     }
                 }
             }
-            if (deleteTermNode.Count > 0)
+            if (siblingTerms.Count > 0)
             {
-                foreach (Term t in deleteTermNode)
+                foreach (Term t in siblingTerms)
                 {
                     if (t.Token[t.Token.Count - 2].Equals("a"))
                     {
-                        deleteNodeId.Add(TermToNodeID(t));
+                        andNodeIds.Add(TermToNodeID(t));
 
                     }
                     else if (t.Token[t.Token.Count - 2].Equals("e"))
                     {
-                        deleteONodeId.Add(TermToNodeID(t));
+                        negativeNodeIds.Add(TermToNodeID(t));
                     }
                 }
             }
-            if (deleteNodeId.Count > 0)
+            if (andNodeIds.Count > 0)
             {
-                deleteAllNode.AddRange(deleteNodeId);
+                siblingIds.AddRange(andNodeIds);
             }
-            if (deleteONodeId.Count > 0)
+            if (negativeNodeIds.Count > 0)
             {
-                deleteAllNode.AddRange(deleteONodeId);
+                siblingIds.AddRange(negativeNodeIds);
             }
-            return deleteAllNode;
+            return siblingIds;
         }
 
         public int getRootNodeCount()
@@ -4184,13 +4168,13 @@ namespace ElriBex.PrologTracer
             return rootCount;
         }
 
-        private void AddNodetoolStripMenuItem4_Click(object sender, EventArgs e)
+        private void AddNodeToolStripMenuItem_Click(object sender, EventArgs e)
         {
             editFlg = true;
             addNode(false,false,false);
         }
 
-        private void AddNegativeNodetoolStripMenuItem_Click(object sender, EventArgs e)
+        private void AddNegativeNodeToolStripMenuItem_Click(object sender, EventArgs e)
         {
             editFlg = true;
             addNode(true, false, false);
@@ -4294,7 +4278,7 @@ namespace ElriBex.PrologTracer
             {
                 if (node is ClassNode)
                 {
-                    Term term = getTerm(((ClassNode)node).ID.ToString());
+                    Term term = getTerm(node.ID.ToString());
                     if (term != null)
                     {
                         if (rootNodeGUID != term.RootNodeGUID)
@@ -4348,32 +4332,32 @@ namespace ElriBex.PrologTracer
             {
                 return;
             }
-            List<Term> tll = getAllChildTermList(terms, andList, id);
+            List<Term> childTerms = getAllChildTermList(terms, andList, id);
             int targetLength = currentTerm.Token.Count;
             if (targetLength == 1)
             {
                 targetLength = 0;
             }
+            int maxOrNumber = 0;
             int maxAndNumber = 0;
-            int maxONumber = 0;
-            foreach (Term t in tll)
+            foreach (Term t in childTerms)
             {
                 List<String> s = t.Token;
                 if (targetLength < s.Count)
                 {
                     try
                     {
-                        int tempAndNumber = int.Parse(s[targetLength + 1]);
+                        int tempOrNumber = int.Parse(s[targetLength + 1]);
+                        // 表示されている中で一番数の大きい値を取得するため
+                        if (maxOrNumber <= tempOrNumber)
+                        {
+                            maxOrNumber = tempOrNumber + 1;
+                        }
+                        int tempAndNumber = int.Parse(s[targetLength + 3]);
                         // 表示されている中で一番数の大きい値を取得するため
                         if (maxAndNumber <= tempAndNumber)
                         {
                             maxAndNumber = tempAndNumber + 1;
-                        }
-                        int tempONumber = int.Parse(s[targetLength + 3]);
-                        // 表示されている中で一番数の大きい値を取得するため
-                        if (maxONumber <= tempONumber)
-                        {
-                            maxONumber = tempONumber + 1;
                         }
                     }
                     catch (Exception e) { }
@@ -4381,7 +4365,7 @@ namespace ElriBex.PrologTracer
             }
             if (isProtest)
             {
-                maxAndNumber = -1;
+                maxOrNumber = -1;
                 List<string> tempResetToken = new List<string>();
                 foreach (String s in currentTerm.Token)
                 {
@@ -4395,24 +4379,24 @@ namespace ElriBex.PrologTracer
                     tempResetToken.Add("o");
                 }
 
-                foreach (Term t in tll)
+                foreach (Term t in childTerms)
                 {
                     if (t.Token.Count == currentTerm.Token.Count + 4 && prefixSearchToken(t.Token, tempResetToken))
                     {
-                        int tempAndNumber = int.Parse(t.Token[t.Token.Count - 3]);
-                        if (maxAndNumber == -1)
+                        int tempOrNumber = int.Parse(t.Token[t.Token.Count - 3]);
+                        if (maxOrNumber == -1)
                         {
-                            maxAndNumber = tempAndNumber;
+                            maxOrNumber = tempOrNumber;
                         }
-                        if (tempAndNumber < maxAndNumber)
+                        if (tempOrNumber < maxOrNumber)
                         {
-                            maxAndNumber = tempAndNumber;
+                            maxOrNumber = tempOrNumber;
                         }
                     }
                 }
-                if (maxAndNumber == -1)
+                if (maxOrNumber == -1)
                 {
-                    maxAndNumber = 0;
+                    maxOrNumber = 0;
                 }
             }
             List<string> resetToken = new List<string>();
@@ -4427,14 +4411,14 @@ namespace ElriBex.PrologTracer
                     resetToken.Add(currentTerm.Token[index]);
                 }
             }
-            List<string> childToken = createToken(resetToken, maxAndNumber, maxONumber, isNegative, isAnd, isProtest,currentTerm.RootNodeGUID);
+            List<string> childToken = createToken(resetToken, maxOrNumber, maxAndNumber, isNegative, isAnd, isProtest,currentTerm.RootNodeGUID);
             List<string> deleteNodeId = searchDeleteNodeId(fromId);
             deleteNodeId.Insert(0, fromId);
             // 自分の否定関係にあるものを削除する
-            List<string> negeteList = searchDeleteNegativeNodeId(fromId);
-            if (negeteList != null && negeteList.Count > 0)
+            List<string> negativeList = searchDeleteNegativeNodeId(fromId);
+            if (negativeList != null && negativeList.Count > 0)
             {
-                foreach (string negId in negeteList)
+                foreach (string negId in negativeList)
                 {
                     deleteNodeId.Add(negId);
                     List<string> tempList = searchDeleteNodeId(negId);
@@ -4445,7 +4429,7 @@ namespace ElriBex.PrologTracer
                 }
             }
             List<string> changeIdList = new List<string>();
-            List<String> nonDupTerms = new List<string>();
+            List<String> nonDupIds = new List<string>();
             foreach (List<Term> nodeList in terms)
             {
                 // 一致するものがあったら追加する
@@ -4459,14 +4443,14 @@ namespace ElriBex.PrologTracer
                         });
                     if (deleteNodeIdFound != null)
                     {
-                        string nonDupTermsFound = nonDupTerms.Find(
+                        string nonDupIdFound = nonDupIds.Find(
                             delegate(String id2)
                             {
                                 return id2 == deleteNodeIdFound;
                             });
-                        if (nonDupTermsFound == null)
+                        if (nonDupIdFound == null)
                         {
-                            nonDupTerms.Add(deleteNodeIdFound);
+                            nonDupIds.Add(deleteNodeIdFound);
                         }
                     }
                 }
@@ -4474,7 +4458,7 @@ namespace ElriBex.PrologTracer
             // 移動先のツリーのルートIDを使用する
             String rootNodeGUID = currentTerm.RootNodeGUID;
             List<PrologData> tempData = new List<PrologData>();
-            foreach (string s in nonDupTerms)
+            foreach (string s in nonDupIds)
             {
                 Term ct = getTerm(s);
                 List<String> tempToken = new List<string>();
@@ -4548,7 +4532,7 @@ namespace ElriBex.PrologTracer
                 PrologData defaultTempProlog = new PrologData();
                 defaultTempProlog.Data = "[" + changeTokenString + "]," + termsb.ToString();
                 defaultTempProlog.RootNodeGUID = rootNodeGUID;
-                Term chTerm = Program.CreateTerm(@Program.TreeSet(@defaultTempProlog.Data, @defaultTempProlog.RootNodeGUID));
+                Term chTerm = Program.CreateTerm(Program.TreeSet(defaultTempProlog.Data, defaultTempProlog.RootNodeGUID));
                 changeIdList.Add(getTermNodeid(chTerm));
             }
             // 親子関係を変更する
@@ -4566,10 +4550,9 @@ namespace ElriBex.PrologTracer
             }
             for (int chIdLoop = 0; chIdLoop < changeIdList.Count; chIdLoop++)
             {
-                changeNodeRelation(nonDupTerms[chIdLoop], changeIdList[chIdLoop]);
+                changeNodeRelation(nonDupIds[chIdLoop], changeIdList[chIdLoop]);
             }
-            List<PrologData> data = new List<PrologData>();
-            data = getDataList(currentTerm.RootNodeGUID);
+            List<PrologData> data = getDataList(currentTerm.RootNodeGUID);
             foreach (PrologData ts in tempData)
             {
                 data = addDataList(data, ts.Data, ts.IsNegative, ts.IsAnd, ts.IsProtest, currentTerm.RootNodeGUID, true);
@@ -4577,10 +4560,10 @@ namespace ElriBex.PrologTracer
             List<String> deleteDataId = new List<string>();
             foreach (String ds in deleteNodeId)
             {
-                String tempData2 = idToData(ds, true);
-                if (tempData2 != null)
+                String dataToDelete = idToData(ds, true);
+                if (dataToDelete != null)
                 {
-                    deleteDataId.Add(tempData2);
+                    deleteDataId.Add(dataToDelete);
                 }
             }
             foreach (String ds in deleteDataId)
@@ -4601,19 +4584,18 @@ namespace ElriBex.PrologTracer
         private void addRootNodeToolStripMenuItem1_Click(object sender, EventArgs e)
         {
             nodeStateManager.Change(terms, andList, nodeRelationList, attributeClosedHash_);
-            List<PrologData> data = new List<PrologData>();
-            data = getDataList(null);
+            List<PrologData> data = getDataList(null);
             PrologData tempData = new PrologData();
             tempData.Data = "[],root()";
             data.Add(tempData);
-            Program pp = new Program();
-            pp.resetTerm(data);
+            Program program = new Program();
+            program.resetTerm(data);
             chartControl1.NodeList.Clear();
             chartControl1.ConnectorList.Clear();
-            Terms = pp.Terms;
-            AndList = pp.AndList;
+            Terms = program.Terms;
+            AndList = program.AndList;
             setNodeRelationList(Terms, true);
-            setNode(pp.Terms, pp.AndList);
+            setNode(program.Terms, program.AndList);
         }
 
         private void undoToolStripMenuItem_Click(object sender, EventArgs e)
@@ -4745,7 +4727,7 @@ namespace ElriBex.PrologTracer
 
         }
 
-        private void rerunToolStripMenuItem_Click(object sender, EventArgs e)
+        private void updateToolStripMenuItem_Click(object sender, EventArgs e)
         {
             string swiplPath = Properties.Settings.Default.Proleg_Swipl;
             string commandLine = Properties.Settings.Default.Proleg_CommandLineArguments;
@@ -4785,7 +4767,7 @@ namespace ElriBex.PrologTracer
 
             string rootNodeGUID = null;
 
-            List<string> headerData = readheaderFile(headerFilePath);
+            List<string> headerData = readHeaderFile(headerFilePath);
 
             if (headerData == null)
             {
@@ -4834,8 +4816,7 @@ namespace ElriBex.PrologTracer
                         resetToken.Add("r");
                         resetToken.Add(tempRNum.ToString());
                         termsb.Append("r,");
-                        string tr = tempRNum.ToString();
-                        termsb.Append(tr + ",");
+                        termsb.Append(tempRNum.ToString() + ",");
                         index++;
                         // Token = o,0,a,0番以下のToken情報を変更する
                         changeChildToken(tl, tempToken, resetToken);
@@ -4868,13 +4849,13 @@ namespace ElriBex.PrologTracer
                         {
                             return s.Data == termsb.ToString() && s.RootNodeGUID == t.RootNodeGUID;
                         });
-                NodeRelation found2 =
+                NodeRelation foundRelation =
                     nodeRelationList.Find(
                         delegate(NodeRelation vn)
                         {
                             return vn.NodeId == nodeid;
                         });
-                if (found == null && found2 != null)
+                if (found == null && foundRelation != null)
                 {
                     if (rootNodeGUID == null || (rootNodeGUID != null && rootNodeGUID == t.RootNodeGUID))
                     {
@@ -4888,8 +4869,8 @@ namespace ElriBex.PrologTracer
 
             try
             {
-                Encoding sjisEncoding = new UTF8Encoding(false);
-                using (StreamWriter writer = new StreamWriter(modifiedFilePath, false, sjisEncoding))
+                Encoding utf8Encoding = new UTF8Encoding(false);
+                using (StreamWriter writer = new StreamWriter(modifiedFilePath, false, utf8Encoding))
                 {
                     foreach (string header in headerData)
                     {
@@ -4911,8 +4892,8 @@ namespace ElriBex.PrologTracer
             }
             catch (Exception)
             {
-                string outOfResult = string.Format("ファイルの書き込みに失敗しました。 [{0}]", modifiedFilePath);
-                MessageBox.Show(outOfResult, "Prolog Tracer", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                string message = string.Format("ファイルの書き込みに失敗しました。 [{0}]", modifiedFilePath);
+                MessageBox.Show(message, "Prolog Tracer", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
 
@@ -4934,8 +4915,8 @@ namespace ElriBex.PrologTracer
                 int exitCode = process.ExitCode;
                 if (exitCode != 0)
                 {
-                    string outOfResult = string.Format("コマンドの実行に失敗しました。 code[{0}]", exitCode);
-                    MessageBox.Show(outOfResult, "Prolog Tracer", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    string message = string.Format("コマンドの実行に失敗しました。 code[{0}]", exitCode);
+                    MessageBox.Show(message, "Prolog Tracer", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     return;
                 }
             }
@@ -4954,8 +4935,8 @@ namespace ElriBex.PrologTracer
                         return;
                     }
                 }
-                string outOfResult = string.Format("コマンドの実行に失敗しました。 [{0} {1}]", swiplPath, commandLine);
-                MessageBox.Show(outOfResult, "Prolog Tracer", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                string message = string.Format("コマンドの実行に失敗しました。 [{0} {1}]", swiplPath, commandLine);
+                MessageBox.Show(message, "Prolog Tracer", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
 
@@ -4966,14 +4947,14 @@ namespace ElriBex.PrologTracer
                 {
 
                     nodeStateManager.Change(terms, andList, nodeRelationList, attributeClosedHash_);
-                    Program pp = new Program();
-                    pp.resetTerm(prologDatas);
+                    Program program = new Program();
+                    program.resetTerm(prologDatas);
                     chartControl1.NodeList.Clear();
                     chartControl1.ConnectorList.Clear();
-                    Terms = pp.Terms;
-                    AndList = pp.AndList;
+                    Terms = program.Terms;
+                    AndList = program.AndList;
                     setNodeRelationList(Terms, true);
-                    setNode(pp.Terms, pp.AndList);
+                    setNode(program.Terms, program.AndList);
                 }
                 else
                 {
@@ -4982,22 +4963,22 @@ namespace ElriBex.PrologTracer
             }
             catch (Exception)
             {
-                string outOfResult = string.Format("ファイルの読み込みに失敗しました。 [{0}]", resultFilePath);
-                MessageBox.Show(outOfResult, "Prolog Tracer", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                string message = string.Format("ファイルの読み込みに失敗しました。 [{0}]", resultFilePath);
+                MessageBox.Show(message, "Prolog Tracer", MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
         }
 
-        public List<string> readheaderFile(string path)
+        public List<string> readHeaderFile(string path)
         {
             List<string> headerData = new List<string>();
             if (File.Exists(path))
             {
                 FileStream openFileStream = new FileStream(path, FileMode.Open, FileAccess.Read);
-                byte[] getFileStream = new byte[openFileStream.Length];
-                openFileStream.Read(getFileStream, 0, getFileStream.Length);
+                byte[] fileBytes = new byte[openFileStream.Length];
+                openFileStream.Read(fileBytes, 0, fileBytes.Length);
                 openFileStream.Close();
 
-                Encoding fileCode = Program.GetCode(getFileStream);
+                Encoding fileCode = Program.GetCode(fileBytes);
                 String readLine = "";
                 using (StreamReader reader = new StreamReader(path, fileCode ?? Encoding.UTF8))
                 {
@@ -5013,8 +4994,8 @@ namespace ElriBex.PrologTracer
             }
             else
             {
-                string outOfResult = string.Format("ファイルの読み込みに失敗しました。 [{0}]", path);
-                MessageBox.Show(outOfResult, "Prolog Tracer", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                string message = string.Format("ファイルの読み込みに失敗しました。 [{0}]", path);
+                MessageBox.Show(message, "Prolog Tracer", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return null;
             }
             return headerData;
@@ -5026,11 +5007,11 @@ namespace ElriBex.PrologTracer
             if (File.Exists(path))
             {
                 FileStream openFileStream = new FileStream(path, FileMode.Open, FileAccess.Read);
-                byte[] getFileStream = new byte[openFileStream.Length];
-                openFileStream.Read(getFileStream, 0, getFileStream.Length);
+                byte[] fileBytes = new byte[openFileStream.Length];
+                openFileStream.Read(fileBytes, 0, fileBytes.Length);
                 openFileStream.Close();
 
-                Encoding fileCode = Program.GetCode(getFileStream);
+                Encoding fileCode = Program.GetCode(fileBytes);
                 String readLine = "";
                 using (StreamReader reader = new StreamReader(path, fileCode ?? Encoding.UTF8))
                 {
@@ -5059,8 +5040,8 @@ namespace ElriBex.PrologTracer
             }
             else
             {
-                string outOfResult = string.Format("ファイルの読み込みに失敗しました。 [{0}]", path);
-                MessageBox.Show(outOfResult, "Prolog Tracer", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                string message = string.Format("ファイルの読み込みに失敗しました。 [{0}]", path);
+                MessageBox.Show(message, "Prolog Tracer", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return null;
             }
             return prologDataList;

@@ -167,8 +167,8 @@ public class EditTests
     }
 
     [Theory]
-    [InlineData("AddNodetoolStripMenuItem4", "o,0,a,0,o,0,a,0,o,1,a,0", "child of contract")]
-    [InlineData("AddNegativeNodetoolStripMenuItem", "o,0,a,0,o,0,e,3", "negative on claim>contract")]
+    [InlineData("AddNodeToolStripMenuItem", "o,0,a,0,o,0,a,0,o,1,a,0", "child of contract")]
+    [InlineData("AddNegativeNodeToolStripMenuItem", "o,0,a,0,o,0,e,3", "negative on claim>contract")]
     [InlineData("AndNodeToolStripMenuItem", "o,0,a,0,o,0,a,3", "and of contract")]
     [InlineData("AddProtestNodeToolStripMenuItem", "o,0,a,0,o,0,a,0,o,0,e,1", "protest on contract>signed")]
     public void AddPutsANewNodeWithItsTokenOnTheTree(string item, string token, string joined)

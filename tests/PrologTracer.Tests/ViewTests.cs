@@ -231,17 +231,17 @@ public class ViewTests
         {
             HScrollBar bar = Ui.Field<HScrollBar>(form, "hScrollBar1");
             int maximum = bar.Maximum;
-            Ui.Click(form, "toolStripMenuItem2");
+            Ui.Click(form, "zoomInToolStripMenuItem");
             Assert.Equal(1.1f, form.chartControl1.DrawScale, 3);
             Assert.True(bar.Maximum > maximum);
-            Ui.Click(form, "toolStripMenuItem3");
-            Ui.Click(form, "toolStripMenuItem3");
+            Ui.Click(form, "zoomOutToolStripMenuItem");
+            Ui.Click(form, "zoomOutToolStripMenuItem");
             Assert.Equal(0.9f, form.chartControl1.DrawScale, 3);
             Assert.True(bar.Maximum < maximum);
             // 1.5 倍まで拡大しても右端のノードまでコントロールの中に描かれる
             for (int i = 0; i < 6; i++)
             {
-                Ui.Click(form, "toolStripMenuItem2");
+                Ui.Click(form, "zoomInToolStripMenuItem");
             }
             Assert.True(((Control)form.chartControl1).Width >= Ui.Nodes(form).Max(n => n.Right) * form.chartControl1.DrawScale);
         }
