@@ -158,6 +158,22 @@ public class ViewTests
         }
     }
 
+    [Fact]
+    public void TheFirstPaintFitsTheNameBoxOfAFirstTermArgumentToTheLongestName()
+    {
+        string path = Ui.WriteTrace("[],root()\n[o,0,a,0],claim(date(2020,1,1))\n", new UTF8Encoding(false));
+        using (PrologTraceForm form = Program.CreateForm(new[] { path }))
+        using (Bitmap bitmap = new Bitmap(400, 400))
+        using (Graphics g = Graphics.FromImage(bitmap))
+        {
+            ClassNode claim = Ui.Node(form, "claim");
+            claim.Draw(g);
+            // date の名前の枠は 4 文字分（4 * 12 + 20 = 68）の幅
+            Assert.IsType<Term>(claim.getAttributeName(new Point(claim.Left + 60, claim.Top + 20)));
+        }
+        File.Delete(path);
+    }
+
     [Theory]
     // 二本の線で結ぶ場合と、下のノードから回り込んで結ぶ場合（描かれる線上の点と、描かれない点）
     [InlineData(200, 0, 0, 100, 125, 25, -20, 50)]
@@ -175,6 +191,24 @@ public class ViewTests
         };
         Assert.True(connector.distFromPoint(new Point(onX, onY)) < 2);
         Assert.True(connector.distFromPoint(new Point(offX, offY)) > 10);
+    }
+
+    [Fact]
+    public void AShiftedLeftToRightConnectorIsHitAndCenteredOnTheLineItDraws()
+    {
+        // 否定の線と同じく、右のノードの左から左のノードの右へ、縦線を 10 ずらして引く（縦線は x = 150 + 10）
+        ClassNode from = new ClassNode { Location = new Point(200, 100), Size = new Size(100, 50) };
+        ClassNode to = new ClassNode { Location = new Point(0, 0), Size = new Size(100, 50) };
+        ClassConnector connector = new ClassConnector(from, to)
+        {
+            ConnectFromSide = ConnectionSide.LEFT,
+            ConnectToSide = ConnectionSide.RIGHT,
+            ConnectFromPoint = new Point(200, 125),
+            ConnectToPoint = new Point(100, 25),
+            Shift = 10
+        };
+        Assert.True(connector.distFromPoint(new Point(160, 75)) < 2);
+        Assert.Equal(160, connector.Center.X);
     }
 
     #endregion

@@ -1900,7 +1900,7 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
 
             if (left.X > right.X)//右から出て行く
             {
-                mid = (rightN.Right + leftN.Left) / 2;
+                mid = (rightN.Right + leftN.Left) / 2 + this.shift;
                 pt1 = new Point(mid, right.Y);
                 pt2 = new Point(pt1.X, left.Y);
 
@@ -2657,7 +2657,7 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
 
             if (left.X > right.X)//右から出て行く
             {
-                mid = (rightN.Right + leftN.Left) / 2;
+                mid = (rightN.Right + leftN.Left) / 2 + this.shift;
                 pt1 = new Point(mid, right.Y);
                 pt2 = new Point(pt1.X, left.Y);
 

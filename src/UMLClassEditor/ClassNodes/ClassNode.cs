@@ -545,6 +545,7 @@ namespace ElriBex.UMLClassEditor.ClassNodes
                     }
 
                 }
+                this.glbArgMaxLength = width;
 
                 int posY = nameRc.Bottom;
                 int rows;
