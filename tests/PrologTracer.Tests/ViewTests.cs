@@ -211,6 +211,28 @@ public class ViewTests
         Assert.Equal(160, connector.Center.X);
     }
 
+    [Fact]
+    public void TheArrowheadOutlineIsDrawnOverItsWhiteFill()
+    {
+        // ツリーの線と同じく、子の左から親の右へ結ぶ（矢じりは (100, 25) から右へ幅 10）
+        ClassNode child = new ClassNode { Location = new Point(200, 100), Size = new Size(100, 50) };
+        ClassNode parent = new ClassNode { Location = new Point(0, 0), Size = new Size(100, 50) };
+        ClassConnector connector = new ClassConnector(child, parent, new Point(200, 125), new Point(100, 25))
+        {
+            ConnectType = ConnectionType.Generalization,
+            LineWidth = 3
+        };
+        connector.initConnectPoint();
+        using (Bitmap bitmap = new Bitmap(400, 300))
+        using (Graphics g = Graphics.FromImage(bitmap))
+        {
+            g.Clear(Color.White);
+            connector.Draw(g);
+            // 矢じりの縦の辺（x = 110）のすぐ内側
+            Assert.NotEqual(Color.White.ToArgb(), bitmap.GetPixel(109, 30).ToArgb());
+        }
+    }
+
     #endregion
 
     #region ドラッグとスクロール

@@ -34,6 +34,7 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Custom;
             pen.DashPattern = new float[]{15f,15f};
             g.DrawLine(pen, ConnectNodePoint, ConnectorPoint);
+            pen.Dispose();
         }
         public override void initConnectPoint()
         {

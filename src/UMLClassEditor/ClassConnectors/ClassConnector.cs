@@ -296,9 +296,11 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
                 path.AddLine(cpPoint.X + 10, cpPoint.Y, cpPoint.X, cpPoint.Y + 10);
                 path.AddLine(cpPoint.X, cpPoint.Y + 10, cpPoint.X - 10, cpPoint.Y);
                 path.AddLine(cpPoint.X - 10, cpPoint.Y, cpPoint.X, cpPoint.Y - 10);
+                g.FillPath(Brushes.White, path);
                 g.DrawPath(pen, path);
-                g.FillPath(new SolidBrush(Color.White), path);
+                path.Dispose();
             }
+            pen.Dispose();
 
             switch (ConnectType)
             {
@@ -377,8 +379,10 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
 
             Pen pen = null;
             pen = new Pen(ConnectorColor, LineWidth);
+            g.FillPath(Brushes.White, path);//内側を白く塗りつぶす
             g.DrawPath(pen, path);
-            g.FillPath(new SolidBrush(Color.White), path);//内側を白く塗りつぶす
+            pen.Dispose();
+            path.Dispose();
 
             //拡張表現の描画
             if (expressions.IndexOf("Complete") > 0 || expressions.IndexOf("Disjoint") > 0)
@@ -387,24 +391,27 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
                 format = new StringFormat();
                 format.LineAlignment = StringAlignment.Near;
                 format.Alignment = StringAlignment.Near;
-                g.DrawString("{", To.DrawFont, new SolidBrush(To.ForeColor), completeDisjointPoint, format);
+                SolidBrush brush = new SolidBrush(To.ForeColor);
+                g.DrawString("{", To.DrawFont, brush, completeDisjointPoint, format);
                 completeDisjointPoint.X += 5;
                 if ((Expressiveness & Expressiveness.Complete) == Expressiveness.Complete)
                 {
-                    g.DrawString("Complete", To.DrawFont, new SolidBrush(To.ForeColor), completeDisjointPoint, format);
+                    g.DrawString("Complete", To.DrawFont, brush, completeDisjointPoint, format);
                     completeDisjointPoint.X += 40;
                     if ((Expressiveness & Expressiveness.Disjoint) == Expressiveness.Disjoint)
                     {
-                        g.DrawString(" , ", To.DrawFont, new SolidBrush(To.ForeColor), completeDisjointPoint, format);
+                        g.DrawString(" , ", To.DrawFont, brush, completeDisjointPoint, format);
                         completeDisjointPoint.X += 10;
                     }
                 }
                 if ((Expressiveness & Expressiveness.Disjoint) == Expressiveness.Disjoint)
                 {//Disjointだったら
-                    g.DrawString("Disjoint", To.DrawFont, new SolidBrush(To.ForeColor), completeDisjointPoint, format);
+                    g.DrawString("Disjoint", To.DrawFont, brush, completeDisjointPoint, format);
                     completeDisjointPoint.X += 40;
                 }
-                g.DrawString("}", To.DrawFont, new SolidBrush(To.ForeColor), completeDisjointPoint, format);
+                g.DrawString("}", To.DrawFont, brush, completeDisjointPoint, format);
+                brush.Dispose();
+                format.Dispose();
             }
         }
 
@@ -448,8 +455,10 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
 
             Pen pen = null;
             pen = new Pen(ConnectorColor, LineWidth);
+            g.FillPath(Brushes.White, path);//内側を白く塗りつぶす
             g.DrawPath(pen, path);
-            g.FillPath(new SolidBrush(Color.White), path);//内側を白く塗りつぶす
+            pen.Dispose();
+            path.Dispose();
         }
 
         private void drawMultiplicity(Graphics g)
@@ -519,37 +528,42 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             format = new StringFormat();
             format.LineAlignment = StringAlignment.Near;
             format.Alignment = StringAlignment.Near;
+            SolidBrush fromBrush = new SolidBrush(From.ForeColor);
+            SolidBrush toBrush = new SolidBrush(To.ForeColor);
             attrArr = this.FromAttributeList.Split(new char[] { '.' });
             if (attrArr.Length >= 3)
             {
-                g.DrawString(attrArr[0], From.DrawFont, new SolidBrush(From.ForeColor), fromAttr, format);
+                g.DrawString(attrArr[0], From.DrawFont, fromBrush, fromAttr, format);
                 fromAttr.X = fromAttr.X + (int)(g.MeasureString(attrArr[0], From.DrawFont).Width);
-                g.DrawString("..", From.DrawFont, new SolidBrush(From.ForeColor), fromAttr, format);
+                g.DrawString("..", From.DrawFont, fromBrush, fromAttr, format);
                 fromAttr.X = fromAttr.X + (int)(g.MeasureString("..", From.DrawFont).Width);
-                g.DrawString(attrArr[2], From.DrawFont, new SolidBrush(From.ForeColor), fromAttr, format);
+                g.DrawString(attrArr[2], From.DrawFont, fromBrush, fromAttr, format);
             }
             else
             {
-                g.DrawString(attrArr[0], From.DrawFont, new SolidBrush(From.ForeColor), fromAttr, format);
+                g.DrawString(attrArr[0], From.DrawFont, fromBrush, fromAttr, format);
             }
             //役割を判定。
-            g.DrawString(FromRole, From.DrawFont, new SolidBrush(From.ForeColor), fromRoleP, format);
+            g.DrawString(FromRole, From.DrawFont, fromBrush, fromRoleP, format);
 
             attrArr = this.ToAttributeList.Split(new char[] { '.' });
             if (attrArr.Length >= 3)
             {
-                g.DrawString(attrArr[0], From.DrawFont, new SolidBrush(From.ForeColor), toAttr, format);
-                toAttr.X = toAttr.X + (int)(g.MeasureString(attrArr[0], From.DrawFont).Width);
-                g.DrawString("..", From.DrawFont, new SolidBrush(From.ForeColor), toAttr, format);
-                toAttr.X = toAttr.X + (int)(g.MeasureString("..", From.DrawFont).Width);
-                g.DrawString(attrArr[2], From.DrawFont, new SolidBrush(From.ForeColor), toAttr, format);
+                g.DrawString(attrArr[0], To.DrawFont, toBrush, toAttr, format);
+                toAttr.X = toAttr.X + (int)(g.MeasureString(attrArr[0], To.DrawFont).Width);
+                g.DrawString("..", To.DrawFont, toBrush, toAttr, format);
+                toAttr.X = toAttr.X + (int)(g.MeasureString("..", To.DrawFont).Width);
+                g.DrawString(attrArr[2], To.DrawFont, toBrush, toAttr, format);
             }
             else
             {
-                g.DrawString(ToAttributeList, To.DrawFont, new SolidBrush(To.ForeColor), toAttr, format);
+                g.DrawString(ToAttributeList, To.DrawFont, toBrush, toAttr, format);
             }
             //役割を判定。
-            g.DrawString(this.ToRole, To.DrawFont, new SolidBrush(To.ForeColor), toRoleP, format);
+            g.DrawString(this.ToRole, To.DrawFont, toBrush, toRoleP, format);
+            fromBrush.Dispose();
+            toBrush.Dispose();
+            format.Dispose();
         }
 
         private void drawTopToTop(Graphics g, Pen pen)

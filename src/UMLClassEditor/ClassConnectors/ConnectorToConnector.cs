@@ -269,6 +269,7 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             Point pointLineNode = new Point(connectorPoint.X, connectNodePoint.Y);
             g.DrawLine(pen, connectorPoint, pointLineNode);
             g.DrawLine(pen, connectNodePoint, pointLineNode);
+            pen.Dispose();
             drawGeneralization(g);
         }
         public void drawGeneralization(Graphics g)
@@ -303,8 +304,10 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             Pen pen = null;
 
             pen = new Pen(ConnectorColor, LineWidth);
+            g.FillPath(Brushes.White, path);
             g.DrawPath(pen, path);
-            g.FillPath(new SolidBrush(Color.White), path);
+            pen.Dispose();
+            path.Dispose();
         }
         public override void Draw(Graphics g)
         {
@@ -343,19 +346,22 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
             StringFormat sf = new StringFormat();
             sf.LineAlignment = StringAlignment.Near;
             sf.Alignment = StringAlignment.Near;
+            SolidBrush brush = new SolidBrush(ConnectNode.ForeColor);
             string[] attrArr = FromAttributeList.Split('.');
             if (attrArr.Length >= 3)
             {
-                g.DrawString(attrArr[0], ConnectNode.DrawFont, new SolidBrush(ConnectNode.ForeColor), attrPoint, sf);
+                g.DrawString(attrArr[0], ConnectNode.DrawFont, brush, attrPoint, sf);
                 attrPoint.X = attrPoint.X + (int)g.MeasureString(attrArr[0], ConnectNode.DrawFont).Width;
-                g.DrawString("..", ConnectNode.DrawFont, new SolidBrush(ConnectNode.ForeColor), attrPoint, sf);
+                g.DrawString("..", ConnectNode.DrawFont, brush, attrPoint, sf);
                 attrPoint.X = attrPoint.X + (int)g.MeasureString("..", ConnectNode.DrawFont).Width;
-                g.DrawString(attrArr[2], ConnectNode.DrawFont, new SolidBrush(ConnectNode.ForeColor), attrPoint, sf);
+                g.DrawString(attrArr[2], ConnectNode.DrawFont, brush, attrPoint, sf);
             }
             else
-                g.DrawString(attrArr[0], ConnectNode.DrawFont, new SolidBrush(ConnectNode.ForeColor), attrPoint, sf);
+                g.DrawString(attrArr[0], ConnectNode.DrawFont, brush, attrPoint, sf);
 
-            g.DrawString(FromRole, ConnectNode.DrawFont, new SolidBrush(ConnectNode.ForeColor), rolePoint, sf);
+            g.DrawString(FromRole, ConnectNode.DrawFont, brush, rolePoint, sf);
+            brush.Dispose();
+            sf.Dispose();
         }
         public override float distFromPoint(Point pt)
         {

@@ -17,6 +17,7 @@ namespace ElriBex.UMLClassEditor.ClassConnectors
         {
             Pen pen = new Pen(ConnectorColor, LineWidth);
             g.DrawLine(pen, ConnectNodePoint, ConnectorPoint);
+            pen.Dispose();
         }
     }
 }

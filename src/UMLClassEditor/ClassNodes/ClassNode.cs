@@ -325,7 +325,9 @@ namespace ElriBex.UMLClassEditor.ClassNodes
                     name = this.InsertString(name, Environment.NewLine, LINEBREAK);
                 }
 
-                g.DrawString(name, this.DrawFont, new SolidBrush(this.ForeColor), attributeRc, sfc);
+                SolidBrush textBrush = new SolidBrush(this.ForeColor);
+                g.DrawString(name, this.DrawFont, textBrush, attributeRc, sfc);
+                textBrush.Dispose();
 
                 this.attLocationList.Add(new AttLocation(attributeRc, name, att));
                 return;
@@ -349,7 +351,9 @@ namespace ElriBex.UMLClassEditor.ClassNodes
             }
 
             g.DrawRectangle(pen, atomRc);
-            g.DrawString(str, this.DrawFont, new SolidBrush(this.ForeColor), atomRc, sfc);
+            SolidBrush nameBrush = new SolidBrush(this.ForeColor);
+            g.DrawString(str, this.DrawFont, nameBrush, atomRc, sfc);
+            nameBrush.Dispose();
 
             this.attLocationList.Add(new AttLocation(atomRc, str, att));
 
@@ -509,7 +513,7 @@ namespace ElriBex.UMLClassEditor.ClassNodes
             Pen pen = new Pen(SystemColors.Highlight, 1f);
 
             if (this.selectable)
-                pen = new Pen(Color.Red, 1f);
+                pen.Color = Color.Red;
 
             Rectangle nameRc = new Rectangle(this.Location.X, this.Location.Y, this.Size.Width, (int)this.DrawFont.Size + 7);
             string name = Name;
@@ -520,12 +524,14 @@ namespace ElriBex.UMLClassEditor.ClassNodes
                 nameRc.Height = nameRc.Height * (count + 1);
             }
 
-            g.FillRectangle(new SolidBrush(this.BackColor), new Rectangle(this.Location, this.Size));
+            SolidBrush brush = new SolidBrush(this.BackColor);
+            g.FillRectangle(brush, new Rectangle(this.Location, this.Size));
             g.DrawRectangle(pen, new Rectangle(this.Location, this.Size));
             StringFormat sfc = new StringFormat();
             sfc.LineAlignment = StringAlignment.Near;
             sfc.Alignment = StringAlignment.Near;
-            g.DrawString(name, this.drawFontB, new SolidBrush(this.ForeColor), nameRc, sfc);
+            brush.Color = this.ForeColor;
+            g.DrawString(name, this.drawFontB, brush, nameRc, sfc);
 
             this.attLocationList.Clear();
             this.attLocationList.Add(new AttLocation(nameRc, name, true));
@@ -589,6 +595,9 @@ namespace ElriBex.UMLClassEditor.ClassNodes
             if (this.VisibleConnectIcon)
                 drawConnectIcon(g);
 
+            pen.Dispose();
+            brush.Dispose();
+            sfc.Dispose();
         }
 
         private void initConnectingPoint()
@@ -653,10 +662,11 @@ namespace ElriBex.UMLClassEditor.ClassNodes
         /// </summary>
         public override void Print(Graphics g, float magnification)
         {
-            Font bufferFont = (Font)this.DrawFont.Clone();
+            Font bufferFont = this.DrawFont;
         
             this.DrawFont = new Font(bufferFont.FontFamily, bufferFont.Size * magnification);
             this.drawMain(g);
+            this.DrawFont.Dispose();
             this.DrawFont = bufferFont;
             foreach (Node cnode in this.Child)
             {

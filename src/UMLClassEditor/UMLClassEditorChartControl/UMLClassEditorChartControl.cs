@@ -452,7 +452,7 @@ namespace ElriBex.UMLClassEditor.UMLClassEditorChartControl
 			if (graphicsManager.IsDraw())
 			{
 				// Windows color だと白です
-				graphicsManager.g.FillRectangle(new SolidBrush(SystemColors.Window), 0, 0, this.Width, this.Height);
+				graphicsManager.g.FillRectangle(SystemBrushes.Window, 0, 0, this.Width, this.Height);
 
 				//接続線から描く
 				conList.DrawList(graphicsManager.g);
