@@ -62,7 +62,7 @@ namespace ElriBex.PrologTracer
 				else
 				{
 					sb.Append ("xX");
-					sb.Append (Convert.ToString ((int)src [i], 16));
+					sb.Append (Convert.ToString ((int)src [i], 16).PadLeft (4, '0'));
 				}
 			}
 			return sb.ToString ();

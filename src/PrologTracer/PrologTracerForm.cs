@@ -1837,8 +1837,8 @@ namespace ElriBex.PrologTracer
                     }
                     if (cc.To != null && cc.To is ClassNode)
                     {
-                        ClassNode to = (ClassNode)cc.From;
-                        to.ConnectorToCount[(int)cc.ConnectFromSide, (int)cc.ConnectFromRange - 1]--;
+                        ClassNode to = (ClassNode)cc.To;
+                        to.ConnectorToCount[(int)cc.ConnectToSide, (int)cc.ConnectToRange - 1]--;
                     }
                 }
                 chartControl1.ConnectorList.Remove(o);
@@ -1860,8 +1860,8 @@ namespace ElriBex.PrologTracer
                 }
                 if (cc.To != null && cc.To is ClassNode)
                 {
-                    ClassNode to = (ClassNode)cc.From;
-                    to.ConnectorToCount[(int)cc.ConnectFromSide, (int)cc.ConnectFromRange - 1]--;
+                    ClassNode to = (ClassNode)cc.To;
+                    to.ConnectorToCount[(int)cc.ConnectToSide, (int)cc.ConnectToRange - 1]--;
                 }
             }
             chartControl1.ConnectorList.Remove(currentConnector);
@@ -1945,7 +1945,7 @@ namespace ElriBex.PrologTracer
                         if (c is ClassConnector)
                         {
                             ClassConnector cc2 = (ClassConnector)c;
-                            if (cc2.ConnectToSide == cc.ConnectToSide && cc2.ConnectToRange == cc.ConnectToRange)
+                            if (cc2.To == to && cc2.ConnectToSide == cc.ConnectToSide && cc2.ConnectToRange == cc.ConnectToRange)
                             {
                                 cc2.ConnectType = ConnectionType.Line;
                             }
@@ -4938,6 +4938,13 @@ namespace ElriBex.PrologTracer
                 string message = string.Format("コマンドの実行に失敗しました。 [{0} {1}]", swiplPath, commandLine);
                 MessageBox.Show(message, "Prolog Tracer", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
+            }
+            finally
+            {
+                if (process != null)
+                {
+                    process.Dispose();
+                }
             }
 
             try

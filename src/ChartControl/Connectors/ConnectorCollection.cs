@@ -22,6 +22,10 @@ namespace ElriBex.ChartControl.Connectors
 
         public override void Remove(object obj)
         {
+            if (!Contains(obj))
+            {
+                return;
+            }
             base.Remove(obj);
             if (DeleteConnector != null && obj is Connector)
             {

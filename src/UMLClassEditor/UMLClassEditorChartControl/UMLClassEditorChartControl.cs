@@ -387,7 +387,7 @@ namespace ElriBex.UMLClassEditor.UMLClassEditorChartControl
 					else
 					{
 						ElriBex.ChartControl.Connectors.Connector con = conList.ContainsList(new Point(e.X, e.Y));
-						if (con != null && con is ElriBex.UMLClassEditor.ClassConnectors.ClassConnector && AddNodeToConnector != null)
+						if (con != null && node != null && con is ElriBex.UMLClassEditor.ClassConnectors.ClassConnector && AddNodeToConnector != null)
 						{
 							AddNodeToConnector(this, new Events.AddNodeToConnectorEventArgs(((ElriBex.UMLClassEditor.ClassNodes.NodeList)this.NodeList).containConnectPointNode(mouseDownPt),fromConPt, (ElriBex.UMLClassEditor.ClassConnectors.ClassConnector) con));
 						}
